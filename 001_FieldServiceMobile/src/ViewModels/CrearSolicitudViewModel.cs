@@ -11,10 +11,8 @@ using Acr.UserDialogs;
 using System.Windows.Input;
 using System.Collections.ObjectModel;
 using FieldServiceMobile.Views;
-using FieldService;
 using System.Net.Http;
 using Microsoft.AppCenter.Analytics;
-using FieldServiceMobile.Notifications;
 
 namespace FieldServiceMobile.ViewModels
 {

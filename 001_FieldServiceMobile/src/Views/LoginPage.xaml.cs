@@ -13,7 +13,6 @@ using Plugin.Connectivity.Abstractions;
 using Newtonsoft.Json;
 using XLabs.Forms;
 using Newtonsoft.Json.Linq;
-using FieldServiceMobile.Classes;
 
 namespace FieldServiceMobile.Views
 {

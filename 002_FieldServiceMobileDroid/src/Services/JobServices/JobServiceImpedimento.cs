@@ -1,0 +1,20 @@
+using Android.App;
+using Android.App.Job;
+
+namespace FieldServiceMobile.Droid.Services.JobServices
+{
+    [Service(Name = "com.fieldservice.JobServiceImpedimento", Permission = "android.permission.BIND_JOB_SERVICE")]
+    public class JobServiceImpedimento : JobService
+    {
+        public override bool OnStartJob(JobParameters @params)
+        {
+            JobFinished(@params, false);
+            return false;
+        }
+
+        public override bool OnStopJob(JobParameters @params)
+        {
+            return false;
+        }
+    }
+}
