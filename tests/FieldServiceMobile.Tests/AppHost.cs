@@ -1,6 +1,7 @@
 using System;
 using System.IO;
-using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Android.OS;
 using Android.Runtime;
@@ -12,14 +13,18 @@ using Xunit;
 namespace FieldServiceMobile.Tests
 {
     /// <summary>
-    /// Starts the app once, as the start command does (launcher activity on the host stand-in),
-    /// with its data folder in a fresh temporary directory, and keeps what it writes to standard output.
+    /// Starts the API replacement on a free loopback port and the app once, as the start command
+    /// does (Constants pointed at the replacement, then the launcher activity on the host
+    /// stand-in), with its data folder in a fresh temporary directory; keeps what it writes to
+    /// standard output.
     /// </summary>
     public static class AppHost
     {
         static readonly object gate = new object();
         static readonly StringWriter output = new StringWriter();
         static bool started;
+
+        public static string ApiUrl { get; private set; }
 
         public static string Output { get { lock (output) return output.ToString(); } }
 
@@ -29,6 +34,14 @@ namespace FieldServiceMobile.Tests
             {
                 if (started) return;
                 started = true;
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                ApiUrl = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                var api = FieldServiceApi.Server.Create(ApiUrl, Path.Combine(AppContext.BaseDirectory, "seed.json"));
+                api.StartAsync().Wait();
+                Online();
+
                 var data = Path.Combine(Path.GetTempPath(), "fsm-tests-" + Guid.NewGuid().ToString("N"));
                 Environment.SetEnvironmentVariable("FIELDSERVICE_DATA_DIR", data);
                 Console.SetOut(new Tee(Console.Out, output));
@@ -38,8 +51,38 @@ namespace FieldServiceMobile.Tests
             }
         }
 
+        /// <summary>The app's servers are the replacement.</summary>
+        public static void Online()
+        {
+            Constants.UrlSSO = ApiUrl + "/api/AccountApi";
+            Constants.UrlFieldService = ApiUrl;
+        }
+
+        /// <summary>The app's servers do not answer (nothing listens on port 9 here).</summary>
+        public static void Offline()
+        {
+            Constants.UrlSSO = "http://127.0.0.1:9/api/AccountApi";
+            Constants.UrlFieldService = "http://127.0.0.1:9";
+        }
+
         public static Page CurrentPage =>
             Application.Current.MainPage is NavigationPage nav ? nav.CurrentPage : Application.Current.MainPage;
+
+        /// <summary>Runs the action on the main looper and waits for it, as a tap would.</summary>
+        public static void OnMain(Action action)
+        {
+            using (var done = new ManualResetEventSlim())
+            {
+                Exception error = null;
+                Looper.MainLooper.Post(() => { try { action(); } catch (Exception ex) { error = ex; } finally { done.Set(); } });
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "main looper did not run the action");
+                if (error != null) throw error;
+            }
+        }
+
+        /// <summary>Waits until the text is written to standard output after the mark.</summary>
+        public static bool WaitForOutput(int mark, string text) =>
+            WaitFor(() => Output.IndexOf(text, mark, StringComparison.Ordinal) >= 0, TimeSpan.FromSeconds(20));
 
         public static bool WaitFor(Func<bool> condition, TimeSpan timeout)
         {

@@ -1,5 +1,4 @@
 using System;
-using FieldServiceMobile.Views;
 using Xunit;
 
 namespace FieldServiceMobile.Tests
@@ -12,8 +11,7 @@ namespace FieldServiceMobile.Tests
             AppHost.Start();
 
             Assert.True(AppHost.WaitFor(() => AppHost.Output.Contains("[page] LoginPage"), TimeSpan.FromSeconds(20)), AppHost.Output);
-            Assert.Contains("[activity] SplashScreen", AppHost.Output);
-            Assert.IsType<LoginPage>(AppHost.CurrentPage);
+            Assert.StartsWith("[activity] SplashScreen\n[activity] MainActivity\n[page] LoginPage\n", AppHost.Output.Replace("\r\n", "\n"));
         }
     }
 }

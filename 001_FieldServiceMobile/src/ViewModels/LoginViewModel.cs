@@ -61,6 +61,10 @@ namespace FieldServiceMobile.ViewModels
                 dialogService = new DialogService();
                 messagingCenterField = new MessagingCenterField();
                 navigationService = new NavigationService();
+                MessagingCenter.Subscribe<List<CompanyModel>>(this, "CompanyMessaging", (listaCompañia) =>
+                {
+                    Device.BeginInvokeOnMainThread(() => LoadEmpresaPicker = new ObservableCollection<CompanyModel>(listaCompañia));
+                });
                 IsVisibleEmpresa = false;
                 IsVisiblePassword = false;
                 IsVisibleBtnLogin = false;
@@ -400,6 +404,7 @@ namespace FieldServiceMobile.ViewModels
                                         jsonTable = JsonConvert.DeserializeObject<EmpresaModel>(JsonConvert.SerializeObject(response.Result));
                                         App.EmpresaID = jsonTable.Id;
                                     }
+                                    await TaskPrioridad();
                                     var getCompany = new CompanyModel
                                     {
                                         CompanyID = GroupSelectAdd.CompanyID,
@@ -473,6 +478,10 @@ namespace FieldServiceMobile.ViewModels
                             return;
                         }
                     }
+                }
+                else
+                {
+                    GetDataLocalDB();
                 }
                 IsBusy = false;
             }
@@ -691,13 +700,8 @@ namespace FieldServiceMobile.ViewModels
                 await dialogService.ShowAlertAsync("Ha ocurrido un error", "Error", "Ok");
             }
         }
-        private async Task<List<CompanyModel>> ValidaUsuario()
+        private async Task<List<CompanyModel>> ValidaUsuario(CompanyModel modelCompany)
         {
-            CompanyModel modelCompany = new CompanyModel
-            {
-                ApplicationName = Constants.AppName,
-                UserName = UserName
-            };
             var response = await apiService.PostList<CompanyModel>(Constants.UrlSSO, "/GetCompanyByUser", "", "", modelCompany);
             if (response.IsSuccess)
             {
@@ -842,6 +846,8 @@ namespace FieldServiceMobile.ViewModels
                                         await dialogService.ShowAlertAsync("El usuario " + UserName + " No Existe", "Verificar Usuario", "Ok");
                                         return;
                                     }
+                                    // The picker takes its list, then the saved company, on the main thread, in that order.
+                                    Device.BeginInvokeOnMainThread(() => {
                                     LoadEmpresaPicker = new ObservableCollection<CompanyModel>(listaCompañia);
                                     if (Application.Current.Properties.ContainsKey("UserCompaDefault"))
                                     {
@@ -850,6 +856,7 @@ namespace FieldServiceMobile.ViewModels
                                         var select = LoadEmpresaPicker.FirstOrDefault(r => r.CompanyID == jsonComp.CompanyID);
                                         GroupSelectAdd = select;
                                     }
+                                    });
                                 }
                                 else
                                 {
@@ -920,7 +927,7 @@ namespace FieldServiceMobile.ViewModels
                 ApplicationName = Constants.AppName,
                 UserName = UserName
             };
-            listCompañia = await ValidaUsuario();
+            listCompañia = await ValidaUsuario(modelCompany);
             if (LoadEmpresaPicker != null)
             {
                 LoadEmpresaPicker.Clear();
