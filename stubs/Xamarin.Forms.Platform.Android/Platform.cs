@@ -52,6 +52,7 @@ namespace Xamarin.Forms.Platform.Android
             Application = application;
             Application.Current = application;
             new PageWatcher(application);
+            Screen.Start(application);
         }
     }
 

@@ -1,0 +1,150 @@
+// Part of the Xamarin.Forms.Platform.Android stand-in: the device's touch screen, read from
+// standard input one line at a time, so a person can use the app from the start command.
+//   show                  writes what the page shows
+//   type <field>=<text>   types into the entry whose placeholder is <field>
+//   pick <title>=<item>   chooses <item> in the picker titled <title>
+//   tap <text>            taps the button showing <text>
+//   select <text>         taps the list row showing <text>
+//   back                  goes back one page
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Android.OS;
+
+namespace Xamarin.Forms.Platform.Android
+{
+    static class Screen
+    {
+        static int started;
+
+        public static void Start(Application app)
+        {
+            if (Interlocked.Exchange(ref started, 1) == 1) return;
+            new Thread(() =>
+            {
+                string line;
+                while ((line = Console.In.ReadLine()) != null)
+                {
+                    var command = line.Trim();
+                    if (command.Length == 0) continue;
+                    Looper.MainLooper.Post(() =>
+                    {
+                        try { Console.WriteLine("[input] " + Run(Application.Current ?? app, command)); }
+                        catch (Exception ex) { Console.WriteLine("[input] " + ex.Message); }
+                    });
+                }
+            }) { IsBackground = true, Name = "screen" }.Start();
+        }
+
+        static string Run(Application app, string command)
+        {
+            var space = command.IndexOf(' ');
+            var verb = space < 0 ? command : command.Substring(0, space);
+            var arg = space < 0 ? "" : command.Substring(space + 1).Trim();
+            var split = arg.Split(new[] { '=' }, 2);
+            var views = Visible(app).ToList();
+            switch (verb)
+            {
+                case "show":
+                    foreach (var text in views.Select(Describe).Where(t => t != null)) Console.WriteLine("  " + text);
+                    return "shown";
+                case "type":
+                    var entry = views.OfType<Entry>().FirstOrDefault(e => Same(e.Placeholder, split[0]));
+                    if (entry == null) return "no field " + split[0];
+                    entry.Text = split.Length > 1 ? split[1] : "";
+                    return "typed into " + split[0];
+                case "pick":
+                    var picker = views.OfType<Picker>().FirstOrDefault(p => Same(p.Title, split[0]));
+                    if (picker == null) return "no picker " + split[0];
+                    var index = picker.Items.ToList().FindIndex(i => Same(i, split.Length > 1 ? split[1] : ""));
+                    if (index < 0) return "no item " + (split.Length > 1 ? split[1] : "") + " in " + string.Join(", ", picker.Items);
+                    picker.SelectedIndex = index;
+                    return "picked " + picker.Items[index];
+                case "tap":
+                    var button = views.OfType<Button>().FirstOrDefault(b => Same(b.Text, arg));
+                    if (button == null) return "no button " + arg;
+                    ((IButtonController)button).SendClicked();
+                    return "tapped " + arg;
+                case "select":
+                    foreach (var list in views.OfType<ListView>())
+                    {
+                        var item = Items(list).FirstOrDefault(i => Same(RowText(i), arg));
+                        if (item == null) continue;
+                        list.SelectedItem = item;
+                        return "selected " + arg;
+                    }
+                    return "no row " + arg;
+                case "back":
+                    var nav = Navigation(app);
+                    if (nav == null || nav.NavigationStack.Count < 2) return "nothing to go back to";
+                    nav.PopAsync();
+                    return "back";
+                default:
+                    return "unknown command " + verb + " (show, type, pick, tap, select, back)";
+            }
+        }
+
+        static bool Same(string a, string b) => string.Equals(a?.Trim(), b?.Trim(), StringComparison.OrdinalIgnoreCase);
+
+        static INavigation Navigation(Application app)
+        {
+            var page = app.MainPage;
+            if (page is NavigationPage nav && nav.CurrentPage is MasterDetailPage md && md.Detail is NavigationPage detail && detail.Navigation.NavigationStack.Count > 1)
+                return detail.Navigation;
+            return page?.Navigation;
+        }
+
+        /// <summary>The pages on screen: the top modal page, or the current page (a master-detail page shows both sides).</summary>
+        static IEnumerable<Page> Pages(Application app)
+        {
+            var page = app.MainPage?.Navigation.ModalStack.LastOrDefault() ?? app.MainPage;
+            while (page is NavigationPage nav) page = nav.CurrentPage;
+            if (page is MasterDetailPage md)
+            {
+                var detail = md.Detail;
+                while (detail is NavigationPage nav) detail = nav.CurrentPage;
+                return new[] { md.Master, detail }.Where(p => p != null);
+            }
+            return page == null ? Enumerable.Empty<Page>() : new[] { page };
+        }
+
+        static IEnumerable<Element> Visible(Application app) => Pages(app).SelectMany(p => Walk(p));
+
+        static IEnumerable<Element> Walk(Element element)
+        {
+            if (element is VisualElement v && !v.IsVisible) yield break;
+            yield return element;
+            if (element is ListView) yield break;
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                foreach (var e in Walk(child)) yield return e;
+        }
+
+        static IEnumerable<object> Items(ListView list) => (list.ItemsSource as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>();
+
+        static string RowText(object item)
+        {
+            foreach (var name in new[] { "Text", "Descripcion", "TicketDescripcion", "Name", "Nombre" })
+            {
+                var value = item.GetType().GetProperty(name)?.GetValue(item);
+                if (value != null) return value.ToString();
+            }
+            return item.ToString();
+        }
+
+        static string Describe(Element element)
+        {
+            switch (element)
+            {
+                case Page p when !string.IsNullOrEmpty(p.Title): return "page: " + p.Title;
+                case Label l when !string.IsNullOrEmpty(l.Text): return "label: " + l.Text;
+                case Entry e: return "field " + e.Placeholder + ": " + (e.IsPassword && !string.IsNullOrEmpty(e.Text) ? "****" : e.Text) + (e.IsEnabled ? "" : " (disabled)");
+                case Picker p: return "picker " + p.Title + ": " + (p.SelectedIndex >= 0 ? p.Items[p.SelectedIndex] : "-") + " [" + string.Join(", ", p.Items) + "]" + (p.IsEnabled ? "" : " (disabled)");
+                case Button b when !string.IsNullOrEmpty(b.Text): return "button: " + b.Text;
+                case ListView list: return "list: " + string.Join(" | ", Items(list).Select(RowText));
+                default: return null;
+            }
+        }
+    }
+}
