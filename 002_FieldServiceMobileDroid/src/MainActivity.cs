@@ -78,6 +78,7 @@ namespace FieldServiceMobile.Droid
             LoadApplication(new App());
             Window.SetStatusBarColor(Android.Graphics.Color.Rgb(174, 212, 0));
             SendDataTask();
+            this.ServicioUbicacionClose();
 
 
             this.crearJobServices();

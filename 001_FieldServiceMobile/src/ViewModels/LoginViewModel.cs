@@ -507,6 +507,7 @@ namespace FieldServiceMobile.ViewModels
                 App.RolesUser = dataDB.FirstOrDefault().Roles;
                 App.UserName = dataDB.FirstOrDefault().FullName;
                 App.UserIdSSO = dataDB.FirstOrDefault().UserID;
+                App.NombreEmpresa = GroupSelectAdd.Name;
                 App.FechaActulizacion = DateTime.Now;
                 App.CantidadMinutosRefresh = 30;
                 App.EmpresaID = dataDB.FirstOrDefault().EmpresaIDField;
