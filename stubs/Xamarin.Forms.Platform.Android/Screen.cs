@@ -53,11 +53,13 @@ namespace Xamarin.Forms.Platform.Android
                 case "type":
                     var entry = views.OfType<Entry>().FirstOrDefault(e => Same(e.Placeholder, split[0]));
                     if (entry == null) return "no field " + split[0];
+                    if (!entry.IsEnabled) return split[0] + " is disabled";
                     entry.Text = split.Length > 1 ? split[1] : "";
                     return "typed into " + split[0];
                 case "pick":
                     var picker = views.OfType<Picker>().FirstOrDefault(p => Same(p.Title, split[0]));
                     if (picker == null) return "no picker " + split[0];
+                    if (!picker.IsEnabled) return split[0] + " is disabled";
                     var index = picker.Items.ToList().FindIndex(i => Same(i, split.Length > 1 ? split[1] : ""));
                     if (index < 0) return "no item " + (split.Length > 1 ? split[1] : "") + " in " + string.Join(", ", picker.Items);
                     picker.SelectedIndex = index;

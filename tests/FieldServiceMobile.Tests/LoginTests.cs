@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 using FieldServiceMobile.Models;
 using FieldServiceMobile.Services;
@@ -31,10 +32,16 @@ namespace FieldServiceMobile.Tests
         }
 
         /// <summary>Types the email and waits for the company picker to fill.</summary>
+        /// <summary>Types the email and waits until the company picker is filled and settled (no change for a second).</summary>
         internal static void TypeEmail(LoginViewModel vm, string email)
         {
+            var changed = DateTime.UtcNow;
+            PropertyChangedEventHandler seen = (s, e) => changed = DateTime.UtcNow;
+            vm.PropertyChanged += seen;
             AppHost.OnMain(() => vm.UserName = email);
-            Assert.True(AppHost.WaitFor(() => vm.LoadEmpresaPicker?.Count > 0, TimeSpan.FromSeconds(20)), AppHost.Output);
+            Assert.True(AppHost.WaitFor(() => vm.LoadEmpresaPicker?.Count > 0 && DateTime.UtcNow - changed > TimeSpan.FromSeconds(1),
+                TimeSpan.FromSeconds(20)), AppHost.Output);
+            vm.PropertyChanged -= seen;
         }
 
         internal static void LogIn(LoginViewModel vm, string password, string companyId)
@@ -108,6 +115,7 @@ namespace FieldServiceMobile.Tests
                 var vm = OpenLogin();
                 TypeEmail(vm, Tecnico);
                 Assert.Equal(new[] { "1001" }, vm.LoadEmpresaPicker.Select(c => c.CompanyID));
+                Assert.True(vm.IsEnablePassword && vm.IsEnableCompany);
 
                 var mark = AppHost.Output.Length;
                 LogIn(vm, "wrong", "1001");

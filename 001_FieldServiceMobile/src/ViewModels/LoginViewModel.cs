@@ -881,6 +881,8 @@ namespace FieldServiceMobile.ViewModels
                                 {
                                     IsVisibleEmpresa = true;
                                     IsVisiblePassword = true;
+                                    IsEnablePassword = true;
+                                    IsEnableCompany = true;
                                     IsVisibleBtnLogin = true;
                                     IsVisibleBtnValidar = false;
                                 }
