@@ -16,7 +16,6 @@ namespace Android.Content
         public const string LocationService = "location";
 
         public virtual Context BaseContext => this;
-        public virtual Context ApplicationContext => Android.App.Application.Context;
         public virtual Java.IO.File FilesDir => new Java.IO.File(AndroidHost.DataDirectory);
 
         public virtual object GetSystemService(string name)
@@ -81,8 +80,6 @@ namespace Android.Content
         public OperationApplicationException(string message) : base(message) { }
     }
 
-    public interface IDialogInterface { }
-
     public class DialogClickEventArgs : EventArgs { }
 }
 
@@ -108,7 +105,6 @@ namespace Android.App
 
         public Intent Intent { get; set; }
         public Window Window { get; } = new Window();
-        public int ContentViewId { get; private set; }
 
         internal void PerformCreate() => OnCreate(null);
         internal void PerformResume() => OnResume();
@@ -116,11 +112,7 @@ namespace Android.App
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnResume() { }
 
-        public void SetContentView(int layoutResID)
-        {
-            ContentViewId = layoutResID;
-            views.Clear();
-        }
+        public void SetContentView(int layoutResID) => views.Clear();
 
         /// <summary>The view with that id in the content view (the stand-in draws nothing, so it only keeps the object).</summary>
         public T FindViewById<T>(int id) where T : View, new()
@@ -247,13 +239,10 @@ namespace Android.OS
     public class Bundle { }
     public interface IBinder { }
 
-    /// <summary>Runs RunInBackground on the thread pool, then OnPostExecute on the main looper.</summary>
     public abstract class AsyncTask<TParams, TProgress, TResult>
     {
         protected abstract TResult RunInBackground(params TParams[] @params);
         protected virtual void OnPostExecute(TResult result) { }
-        public void Execute(params TParams[] @params) =>
-            Task.Run(() => { var r = RunInBackground(@params); Looper.MainLooper.Post(() => OnPostExecute(r)); });
     }
 }
 
@@ -301,7 +290,7 @@ namespace Android.Graphics
     }
 }
 
-namespace Android.Util { public static class Log { public static int Debug(string tag, string msg) { Console.WriteLine("[log] " + tag + ": " + msg); return 0; } } }
+namespace Android.Util { internal static class Placeholder { } }
 namespace Android.Hardware { internal static class Placeholder { } }
 namespace Android.Support.V4.Widget { internal static class Placeholder { } }
 

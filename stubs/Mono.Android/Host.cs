@@ -30,7 +30,6 @@ namespace Android.OS
             thread.Start();
         }
 
-        public Thread Thread => thread;
         public bool IsCurrentThread => Thread.CurrentThread == thread;
 
         public void Post(Action action)
@@ -111,8 +110,6 @@ namespace Android.Runtime
             }
         }
 
-        public static Activity CurrentActivity { get; private set; }
-
         /// <summary>Starts the activity marked MainLauncher = true, as the launcher does.</summary>
         public static void Launch(Assembly app)
         {
@@ -127,7 +124,6 @@ namespace Android.Runtime
             {
                 var activity = (Activity)Activator.CreateInstance(intent.ComponentType);
                 activity.Intent = intent;
-                CurrentActivity = activity;
                 Console.WriteLine("[activity] " + intent.ComponentType.Name);
                 activity.PerformCreate();
                 activity.PerformResume();

@@ -12,10 +12,7 @@ namespace Plugin.Geolocator.Abstractions
     {
         public double Latitude { get; set; }
         public double Longitude { get; set; }
-        public DateTimeOffset Timestamp { get; set; }
     }
-
-    public class ListenerSettings { }
 
     public interface IGeolocator
     {
@@ -48,8 +45,7 @@ namespace Plugin.Geolocator
                 last = new Position
                 {
                     Latitude = double.Parse(parts[0], CultureInfo.InvariantCulture),
-                    Longitude = double.Parse(parts[1], CultureInfo.InvariantCulture),
-                    Timestamp = DateTimeOffset.Now
+                    Longitude = double.Parse(parts[1], CultureInfo.InvariantCulture)
                 };
                 return Task.FromResult(last);
             }

@@ -147,12 +147,9 @@ namespace SQLite.Net
 
         public SQLiteConnection(ISQLitePlatform sqlitePlatform, string databasePath, bool storeDateTimeAsTicks = true)
         {
-            DatabasePath = databasePath;
             connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = databasePath, Pooling = false }.ToString());
             connection.Open();
         }
-
-        public string DatabasePath { get; }
 
         public TableMapping GetMapping(Type type) => TableMapping.For(type);
 

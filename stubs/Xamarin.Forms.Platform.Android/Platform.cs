@@ -23,11 +23,8 @@ namespace Xamarin.Forms
     public static class Forms
     {
         public static bool IsInitialized { get; private set; }
-        public static Context Context { get; private set; }
-
         public static void Init(Context activity, Bundle bundle)
         {
-            Context = activity;
             if (IsInitialized) return;
             Device.PlatformServices = new Platform.Android.AndroidPlatformServices();
             Device.SetIdiom(TargetIdiom.Phone);
@@ -45,11 +42,8 @@ namespace Xamarin.Forms.Platform.Android
         public static int TabLayoutResource { get; set; }
         public static int ToolbarResource { get; set; }
 
-        public Application Application { get; private set; }
-
         protected void LoadApplication(Application application)
         {
-            Application = application;
             Application.Current = application;
             new PageWatcher(application);
             Screen.Start(application);
