@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -22,6 +23,13 @@ namespace FieldServiceApi
         public List<Company> Companies { get; set; } = new List<Company>();
         public List<User> Users { get; set; } = new List<User>();
         public List<Prioridad> Prioridades { get; set; } = new List<Prioridad>();
+        /// <summary>Tickets as the API answers them (Sede, ActivoLicencia, UsuarioCreador, Tecnico nested).</summary>
+        public List<JsonObject> Tickets { get; set; } = new List<JsonObject>();
+        /// <summary>Asset categories with their causes (CatalogoFallas) and symptoms.</summary>
+        public List<JsonObject> Categorias { get; set; } = new List<JsonObject>();
+        /// <summary>The hoses of each site (IdSede).</summary>
+        public List<JsonObject> Mangueras { get; set; } = new List<JsonObject>();
+        public List<JsonObject> Repuestos { get; set; } = new List<JsonObject>();
     }
 
     public class Company
@@ -119,6 +127,36 @@ namespace FieldServiceApi
 
             api.MapGet("/Prioridad", () => Results.Json(state.Seed.Prioridades, (JsonSerializerOptions)null));
 
+            // A technician's tickets: open ones that start by today, and the upcoming ones.
+            api.MapGet("/Ticket/GetByTecnico/{userId}", (string userId) =>
+                Results.Json(state.OfTecnico(userId, upcoming: false).Select(State.AsTareaPendiente), (JsonSerializerOptions)null));
+            api.MapGet("/Ticket/GetSiguientesByTecnico/{userId}", (string userId) =>
+                Results.Json(state.OfTecnico(userId, upcoming: true).Select(State.AsTareaPendiente), (JsonSerializerOptions)null));
+
+            // The tickets routed to a router.
+            api.MapGet("/Ticket/GetByEnrrutador/{userId}", (string userId) =>
+                Results.Json(state.Where(t => State.Text(t, "IdEnrrutador") == userId), (JsonSerializerOptions)null));
+
+            // What resolving a ticket offers: its asset category's symptoms and causes, its site's hoses, the spare parts.
+            api.MapGet("/Ticket/GetSintomas/{id}", (string id) => Results.Json(state.Categoria(id)?["Sintomas"] ?? new JsonArray(), (JsonSerializerOptions)null));
+            api.MapGet("/Ticket/GetCausas/{id}", (string id) => Results.Json(state.Categoria(id)?["CatalogoFallas"] ?? new JsonArray(), (JsonSerializerOptions)null));
+            api.MapGet("/Ticket/GetMangueras/{id}", (string id) =>
+                Results.Json(state.Seed.Mangueras.Where(m => State.Text(m, "IdSede") == State.Text(state.Ticket(id)?["Sede"], "Id")), (JsonSerializerOptions)null));
+            api.MapGet("/Ticket/GetRepuestos/{id}", (string id) => Results.Json(state.Seed.Repuestos, (JsonSerializerOptions)null));
+
+            api.MapPut("/Ticket/Iniciar/{id}", (string id) => state.Change(id, t =>
+            {
+                t["Estado"] = "En Proceso";
+                t["FechaInicio"] = DateTime.UtcNow;
+            }));
+
+            api.MapPut("/Ticket/CrearImpedimento/{id}", (string id, JsonObject impedimento) => state.Change(id, t =>
+            {
+                t["Estado"] = "Pendiente";
+                t["EsImpedimento"] = true;
+                State.Append(t, "Impedimento", impedimento);
+            }));
+
             return app;
         }
 
@@ -132,6 +170,63 @@ namespace FieldServiceApi
         public State(Seed seed) { Seed = seed; }
 
         public Seed Seed { get; }
+
+        public static readonly string[] Abiertos = { "Programado", "En Proceso", "Retrasado" };
+
+        public static string Text(JsonNode node, string name) => node?[name]?.GetValue<string>();
+
+        public List<JsonObject> Where(Func<JsonObject, bool> filter)
+        {
+            lock (Seed.Tickets) return Seed.Tickets.Where(filter).Select(t => (JsonObject)t.DeepClone()).ToList();
+        }
+
+        /// <summary>The technician's open tickets: those starting by the end of today, or after it.</summary>
+        public IEnumerable<JsonObject> OfTecnico(string userId, bool upcoming)
+        {
+            var tomorrow = DateTime.UtcNow.Date.AddDays(1);
+            return Where(t => Text(t["Tecnico"], "Id") == userId && Abiertos.Contains(Text(t, "Estado"))
+                && (t["start"].GetValue<DateTime>() >= tomorrow) == upcoming);
+        }
+
+        /// <summary>A ticket in the shape of the app's TareaPendiente.</summary>
+        public static JsonObject AsTareaPendiente(JsonObject ticket)
+        {
+            ticket["UsuarioCierreId"] = Text(ticket["Tecnico"], "Id");
+            ticket["TicketUsuarioCreador"] = Text(ticket["UsuarioCreador"], "Nombre");
+            ticket["TicketCorreoUsuarioCreador"] = Text(ticket["UsuarioCreador"], "Email");
+            ticket.Remove("Impedimento");
+            return ticket;
+        }
+
+        public static void Append(JsonObject ticket, string list, JsonNode item)
+        {
+            if (!(ticket[list] is JsonArray array)) ticket[list] = array = new JsonArray();
+            array.Add(item?.DeepClone());
+        }
+
+        /// <summary>Changes the ticket and answers true; 404 when there is none.</summary>
+        public IResult Change(string id, Action<JsonObject> change)
+        {
+            lock (Seed.Tickets)
+            {
+                var ticket = Seed.Tickets.FirstOrDefault(t => Text(t, "Id") == id);
+                if (ticket == null) return Results.NotFound();
+                change(ticket);
+                return Results.Json(true);
+            }
+        }
+
+        /// <summary>The category of the ticket's asset.</summary>
+        public JsonObject Categoria(string ticketId)
+        {
+            var categoria = Text(Ticket(ticketId)?["ActivoLicencia"], "Categoria");
+            return Seed.Categorias.FirstOrDefault(c => Text(c, "Descripcion") == categoria);
+        }
+
+        public JsonObject Ticket(string id)
+        {
+            lock (Seed.Tickets) return (JsonObject)Seed.Tickets.FirstOrDefault(t => Text(t, "Id") == id)?.DeepClone();
+        }
         public IEnumerable<User> Users => Seed.Users;
 
         public IEnumerable<Company> CompaniesOf(string application, string email)

@@ -1,11 +1,12 @@
 // Part of the Xamarin.Forms.Platform.Android stand-in: the device's touch screen, read from
 // standard input one line at a time, so a person can use the app from the start command.
 //   show                  writes what the page shows
-//   type <field>=<text>   types into the entry whose placeholder is <field>
+//   type <field>=<text>   types into the entry whose placeholder, or the label just before it, is <field>
 //   pick <title>=<item>   chooses <item> in the picker titled <title>
 //   tap <text>            taps the button showing <text>
 //   select <text>         taps the list row showing <text>
 //   back                  goes back one page
+//   <command> @ <row>     runs type/pick/tap inside a list row's card (<row>: its text or its number, from 1)
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -43,15 +44,24 @@ namespace Xamarin.Forms.Platform.Android
             var space = command.IndexOf(' ');
             var verb = space < 0 ? command : command.Substring(0, space);
             var arg = space < 0 ? "" : command.Substring(space + 1).Trim();
-            var split = arg.Split(new[] { '=' }, 2);
             var views = Visible(app).ToList();
+            var at = (" " + arg).LastIndexOf(" @ ", StringComparison.Ordinal);
+            if (at >= 0)
+            {
+                var row = (" " + arg).Substring(at + 3).Trim();
+                arg = (" " + arg).Substring(0, at).Trim();
+                var cell = views.OfType<ListView>().Select(l => Cell(l, row)).FirstOrDefault(c => c != null);
+                if (cell == null) return "no row " + row;
+                views = Walk(cell).ToList();
+            }
+            var split = arg.Split(new[] { '=' }, 2);
             switch (verb)
             {
                 case "show":
                     foreach (var text in views.Select(Describe).Where(t => t != null)) Console.WriteLine("  " + text);
                     return "shown";
                 case "type":
-                    var entry = views.OfType<Entry>().FirstOrDefault(e => Same(e.Placeholder, split[0]));
+                    var entry = views.OfType<Entry>().FirstOrDefault(e => Same(e.Placeholder, split[0]) || Same(LabelBefore(views, e)?.TrimEnd(':'), split[0]));
                     if (entry == null) return "no field " + split[0];
                     if (!entry.IsEnabled) return split[0] + " is disabled";
                     entry.Text = split.Length > 1 ? split[1] : "";
@@ -88,6 +98,9 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
+        static string LabelBefore(List<Element> views, Element view) =>
+            views.Take(views.IndexOf(view)).LastOrDefault(v => v is Label || v is InputView) is Label label ? label.Text : null;
+
         static bool Same(string a, string b) => string.Equals(a?.Trim(), b?.Trim(), StringComparison.OrdinalIgnoreCase);
 
         static INavigation Navigation(Application app)
@@ -121,6 +134,16 @@ namespace Xamarin.Forms.Platform.Android
             if (element is ListView) yield break;
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 foreach (var e in Walk(child)) yield return e;
+        }
+
+        /// <summary>The card the list shows for the row, made from its template as the list makes it.</summary>
+        static Element Cell(ListView list, string row)
+        {
+            var items = Items(list).ToList();
+            var index = int.TryParse(row, out var number) ? number - 1 : items.FindIndex(i => Same(RowText(i), row));
+            if (index < 0 || index >= items.Count) return null;
+            var cell = ((ITemplatedItemsView<Cell>)list).TemplatedItems[index];
+            return cell is ViewCell view ? (Element)view.View : cell;
         }
 
         static IEnumerable<object> Items(ListView list) => (list.ItemsSource as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>();

@@ -23,6 +23,7 @@ namespace FieldServiceMobile.Tests
         static readonly object gate = new object();
         static readonly StringWriter output = new StringWriter();
         static bool started;
+        static Microsoft.AspNetCore.Builder.WebApplication api;
 
         public static string ApiUrl { get; private set; }
 
@@ -38,9 +39,7 @@ namespace FieldServiceMobile.Tests
                 listener.Start();
                 ApiUrl = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
                 listener.Stop();
-                var api = FieldServiceApi.Server.Create(ApiUrl, Path.Combine(AppContext.BaseDirectory, "seed.json"));
-                api.StartAsync().Wait();
-                Online();
+                Reset();
 
                 var data = Path.Combine(Path.GetTempPath(), "fsm-tests-" + Guid.NewGuid().ToString("N"));
                 Environment.SetEnvironmentVariable("FIELDSERVICE_DATA_DIR", data);
@@ -49,6 +48,15 @@ namespace FieldServiceMobile.Tests
                 WaitFor(() => Application.Current?.MainPage != null, TimeSpan.FromSeconds(30));
                 Looper.MainLooper.WaitIdle(TimeSpan.FromSeconds(10));
             }
+        }
+
+        /// <summary>The replacement starts again from seed.json (its tokens are gone: sign in again) and the app's servers are it.</summary>
+        public static void Reset()
+        {
+            api?.StopAsync().Wait();
+            api = FieldServiceApi.Server.Create(ApiUrl, Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            api.StartAsync().Wait();
+            Online();
         }
 
         /// <summary>The app's servers are the replacement.</summary>

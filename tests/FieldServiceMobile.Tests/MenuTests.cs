@@ -31,7 +31,7 @@ namespace FieldServiceMobile.Tests
         [Fact]
         public void EachRoleSeesItsEntriesAndEachEntryOpensItsPage()
         {
-            AppHost.Start();
+            TareaPendienteTests.FreshStart();
             new DataService().Insert(new TareaPendiente { Id = "tk-menu-1", UsuarioCierreId = "usr-tec-1", Estado = Constants.Programado });
             try
             {
