@@ -30,6 +30,10 @@ namespace FieldServiceApi
         /// <summary>The hoses of each site (IdSede).</summary>
         public List<JsonObject> Mangueras { get; set; } = new List<JsonObject>();
         public List<JsonObject> Repuestos { get; set; } = new List<JsonObject>();
+        /// <summary>Sites with their zone (IdEmpresa), assets (IdSede, IdCategoria), routers by classification and zone.</summary>
+        public List<JsonObject> Sedes { get; set; } = new List<JsonObject>();
+        public List<JsonObject> Activos { get; set; } = new List<JsonObject>();
+        public List<JsonObject> EnrrutadoresZona { get; set; } = new List<JsonObject>();
     }
 
     public class Company
@@ -59,6 +63,12 @@ namespace FieldServiceApi
     {
         public string ApplicationName { get; set; }
         public string UserName { get; set; }
+    }
+
+    public class ClasificacionZona
+    {
+        public string Clasificacion { get; set; }
+        public string Zona { get; set; }
     }
 
     public class LoginRequest
@@ -132,6 +142,25 @@ namespace FieldServiceApi
                 Results.Json(state.OfTecnico(userId, upcoming: false).Select(State.AsTareaPendiente), (JsonSerializerOptions)null));
             api.MapGet("/Ticket/GetSiguientesByTecnico/{userId}", (string userId) =>
                 Results.Json(state.OfTecnico(userId, upcoming: true).Select(State.AsTareaPendiente), (JsonSerializerOptions)null));
+
+            // A new request: the company's sites, a site's assets with their category's causes, the zone's router.
+            api.MapGet("/Sede/GetByEmpresa/{empresaId}", (string empresaId) =>
+                Results.Json(state.Seed.Sedes.Where(x => State.Text(x, "IdEmpresa") == empresaId), (JsonSerializerOptions)null));
+            api.MapGet("/Activos/GetBySede/{sedeId}", (string sedeId) =>
+                Results.Json(state.Seed.Activos.Where(a => State.Text(a, "IdSede") == sedeId).Select(a => new JsonObject
+                {
+                    ["Id"] = State.Text(a, "Id"),
+                    ["Descripcion"] = State.Text(a, "Descripcion"),
+                    ["Categoria"] = state.Seed.Categorias.FirstOrDefault(c => State.Text(c, "Id") == State.Text(a, "IdCategoria"))?.DeepClone()
+                }), (JsonSerializerOptions)null));
+            api.MapPost("/EnrrutadorZona/GetByZona/", (ClasificacionZona query) =>
+            {
+                var enrrutador = state.Seed.EnrrutadoresZona.FirstOrDefault(e =>
+                    e["TicketClasificacion"].AsArray().Any(c => State.Text(c, "Descripcion") == query.Clasificacion)
+                    && e["Zonas"].AsArray().Any(z => State.Text(z, "Descripcion") == query.Zona));
+                return enrrutador == null ? Results.NotFound() : Results.Json(enrrutador, (JsonSerializerOptions)null);
+            });
+            api.MapPost("/Ticket/", (JsonObject ticket) => Results.Json(state.Add(ticket)));
 
             // The tickets routed to a router.
             api.MapGet("/Ticket/GetByEnrrutador/{userId}", (string userId) =>
@@ -221,6 +250,19 @@ namespace FieldServiceApi
         {
             var categoria = Text(Ticket(ticketId)?["ActivoLicencia"], "Categoria");
             return Seed.Categorias.FirstOrDefault(c => Text(c, "Descripcion") == categoria);
+        }
+
+        /// <summary>Stores a new ticket with the next id and code; answers its code.</summary>
+        public long Add(JsonObject ticket)
+        {
+            lock (Seed.Tickets)
+            {
+                var codigo = Seed.Tickets.Max(t => t["CodigoTicket"].GetValue<long>()) + 1;
+                ticket["Id"] = "tk-" + (codigo - 4000);
+                ticket["CodigoTicket"] = codigo;
+                Seed.Tickets.Add(ticket);
+                return codigo;
+            }
         }
 
         public JsonObject Ticket(string id)

@@ -2,8 +2,8 @@
 // standard input one line at a time, so a person can use the app from the start command.
 //   show                  writes what the page shows
 //   type <field>=<text>   types into the entry whose placeholder, or the label just before it, is <field>
-//   pick <title>=<item>   chooses <item> in the picker titled <title>
-//   tap <text>            taps the button showing <text>
+//   pick <title>=<item>   chooses <item> in the picker titled <title>, or after the label <title>
+//   tap <text>            taps the button showing <text>, or else the field <text> (it gets the focus)
 //   select <text>         taps the list row showing <text>
 //   back                  goes back one page
 //   <command> @ <row>     runs type/pick/tap inside a list row's card (<row>: its text or its number, from 1)
@@ -11,6 +11,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Android.OS;
 
@@ -61,13 +62,13 @@ namespace Xamarin.Forms.Platform.Android
                     foreach (var text in views.Select(Describe).Where(t => t != null)) Console.WriteLine("  " + text);
                     return "shown";
                 case "type":
-                    var entry = views.OfType<Entry>().FirstOrDefault(e => Same(e.Placeholder, split[0]) || Same(LabelBefore(views, e)?.TrimEnd(':'), split[0]));
+                    var entry = Field(views, split[0]);
                     if (entry == null) return "no field " + split[0];
                     if (!entry.IsEnabled) return split[0] + " is disabled";
                     entry.Text = split.Length > 1 ? split[1] : "";
                     return "typed into " + split[0];
                 case "pick":
-                    var picker = views.OfType<Picker>().FirstOrDefault(p => Same(p.Title, split[0]));
+                    var picker = views.OfType<Picker>().FirstOrDefault(p => Same(p.Title, split[0]) || Same(LabelBefore(views, p)?.TrimEnd(':'), split[0]));
                     if (picker == null) return "no picker " + split[0];
                     if (!picker.IsEnabled) return split[0] + " is disabled";
                     var index = picker.Items.ToList().FindIndex(i => Same(i, split.Length > 1 ? split[1] : ""));
@@ -76,7 +77,16 @@ namespace Xamarin.Forms.Platform.Android
                     return "picked " + picker.Items[index];
                 case "tap":
                     var button = views.OfType<Button>().FirstOrDefault(b => Same(b.Text, arg));
-                    if (button == null) return "no button " + arg;
+                    var field = button == null ? Field(views, arg) : null;
+                    if (field != null && field.IsEnabled)
+                    {
+                        // A touch on a field gives it the focus, which raises Focused (the form's triggers open their pages).
+                        var focused = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+                        field.SetValue(focused, true);
+                        field.SetValue(focused, false);
+                        return "touched " + arg;
+                    }
+                    if (button == null) return "no button " + arg + (field != null ? " (" + arg + " is disabled)" : "");
                     ((IButtonController)button).SendClicked();
                     return "tapped " + arg;
                 case "select":
@@ -98,8 +108,11 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
+        static InputView Field(List<Element> views, string name) =>
+            views.OfType<InputView>().FirstOrDefault(e => Same(e.Placeholder, name) || Same(LabelBefore(views, e)?.TrimEnd(':'), name));
+
         static string LabelBefore(List<Element> views, Element view) =>
-            views.Take(views.IndexOf(view)).LastOrDefault(v => v is Label || v is InputView) is Label label ? label.Text : null;
+            views.Take(views.IndexOf(view)).LastOrDefault(v => v is Label || v is InputView || v is Picker) is Label label ? label.Text : null;
 
         static bool Same(string a, string b) => string.Equals(a?.Trim(), b?.Trim(), StringComparison.OrdinalIgnoreCase);
 
@@ -164,6 +177,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 case Page p when !string.IsNullOrEmpty(p.Title): return "page: " + p.Title;
                 case Label l when !string.IsNullOrEmpty(l.Text): return "label: " + l.Text;
+                case SearchBar b: return "search " + b.Placeholder + ": " + b.Text;
                 case Entry e: return "field " + e.Placeholder + ": " + (e.IsPassword && !string.IsNullOrEmpty(e.Text) ? "****" : e.Text) + (e.IsEnabled ? "" : " (disabled)");
                 case Picker p: return "picker " + p.Title + ": " + (p.SelectedIndex >= 0 ? p.Items[p.SelectedIndex] : "-") + " [" + string.Join(", ", p.Items) + "]" + (p.IsEnabled ? "" : " (disabled)");
                 case Button b when !string.IsNullOrEmpty(b.Text): return "button: " + b.Text;

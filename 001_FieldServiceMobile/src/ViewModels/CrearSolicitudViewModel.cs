@@ -381,7 +381,7 @@ namespace FieldServiceMobile.ViewModels
                 Clasificacion = ClasificacionSelect.Descripcion,
                 Zona = (SedeSelect.Zona.Descripcion).ToString(),
             };
-            Response responsesirv = await apiService.GetData<EnrrutadorZonaModel, ClasificacionZonaModel>(Constants.UrlFieldService, "EnrrutadorZona/GetByZona/", "Barrier", App.Token, datos);
+            Response responsesirv = await apiService.GetData<EnrrutadorZonaModel, ClasificacionZonaModel>(Constants.UrlFieldService, "/api/v1/EnrrutadorZona/GetByZona/", "Bearer", App.Token, datos);
             if (responsesirv.IsSuccess)
             {
                 // Serializing Result and deserializing it again turns the untyped payload into an
@@ -513,8 +513,8 @@ namespace FieldServiceMobile.ViewModels
                     return;
                 }
 
-                // An asset is only required for the "averia" request type.
-                if (TipoSolicitud == "averia")
+                // An asset is only required for the breakdown request type.
+                if (TipoSolicitud == Constants.TipoAveria)
                 {
                     if (string.IsNullOrEmpty(ActivoLicenciaSelect?.Id))
                     {
@@ -554,13 +554,13 @@ namespace FieldServiceMobile.ViewModels
                     NombreSede = SedeSelect.Nombre,
                     Zona = (SedeSelect.Zona.Descripcion).ToString(),
                 };
-                // For non-"averia" requests the asset fields are sent as empty strings. For
-                // "averia", ActivoLicenciaSelect.Categoria must be non-null.
+                // For other request types the asset fields are sent as empty strings. For a
+                // breakdown, ActivoLicenciaSelect.Categoria must be non-null.
                 ActivoLicenciaModel atl = new ActivoLicenciaModel()
                 {
-                    IdActivo = TipoSolicitud == "averia" ? ActivoLicenciaSelect.Id : "",
-                    NombreActivoLicencia = TipoSolicitud == "averia" ? ActivoLicenciaSelect.Descripcion : "",
-                    Categoria = TipoSolicitud == "averia" ? (ActivoLicenciaSelect.Categoria.Descripcion).ToString() : ""
+                    IdActivo = TipoSolicitud == Constants.TipoAveria ? ActivoLicenciaSelect.Id : "",
+                    NombreActivoLicencia = TipoSolicitud == Constants.TipoAveria ? ActivoLicenciaSelect.Descripcion : "",
+                    Categoria = TipoSolicitud == Constants.TipoAveria ? (ActivoLicenciaSelect.Categoria.Descripcion).ToString() : ""
                 };
 
                 UsuarioTicketModel us = new UsuarioTicketModel()

@@ -32,18 +32,9 @@ namespace FieldServiceMobile.Views
 			if (item == null)
 				return;
 
-			//Ticket
-			Device.BeginInvokeOnMainThread(() =>
-			{
-				// Queued before navigation so the ticket form receives the chosen kind's text
-				// under "TipoSolicitudTicket".
-				MessagingCenter.Send<string>(item.Text, "TipoSolicitudTicket");
-			});
-
-			Device.BeginInvokeOnMainThread(async () =>
-			{
-				await navigationService.NavigateOnPage(item.Id);
-			});
+			// TipoSolicitudViewModel opens the form first and sends the type afterwards, so the
+			// form's "TipoSolicitudTicket" subscription is there when the type arrives.
+			new TipoSolicitudViewModel().TipoTicketCommand.Execute(item.Text);
 
 			// Clearing the selection lets the same kind be tapped again, since ItemSelected only
 			// fires on a change; the assignment re-enters this handler with a null item, which the
