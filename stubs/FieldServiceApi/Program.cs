@@ -34,6 +34,8 @@ namespace FieldServiceApi
         public List<JsonObject> Sedes { get; set; } = new List<JsonObject>();
         public List<JsonObject> Activos { get; set; } = new List<JsonObject>();
         public List<JsonObject> EnrrutadoresZona { get; set; } = new List<JsonObject>();
+        /// <summary>The satisfaction survey of a ticket (IdTicket), with its questions; Estado true once answered.</summary>
+        public List<JsonObject> Encuestas { get; set; } = new List<JsonObject>();
     }
 
     public class Company
@@ -162,6 +164,33 @@ namespace FieldServiceApi
             });
             api.MapPost("/Ticket/", (JsonObject ticket) => Results.Json(state.Add(ticket)));
 
+            // A client's requests and the satisfaction survey of the solved ones.
+            api.MapGet("/Ticket/GetByUsuarioCreador/{userId}", (string userId) =>
+                Results.Json(state.Where(t => State.Text(t["UsuarioCreador"], "Id") == userId).Select(t =>
+                {
+                    t["IsVisibleEncuesta"] = State.Text(t, "Estado") == "Cerrado" && state.Encuesta(State.Text(t, "Id"))?["Estado"]?.GetValue<bool>() == false;
+                    return t;
+                }), (JsonSerializerOptions)null));
+            api.MapGet("/Tareas/GetEncuestaByTicketId/{id}", (string id) =>
+            {
+                var encuesta = state.Encuesta(id);
+                if (encuesta == null) return Results.NotFound();
+                encuesta["Ticket"] = state.Ticket(id);
+                return Results.Json(encuesta, (JsonSerializerOptions)null);
+            });
+            api.MapPut("/Tareas/{id}", (string id, JsonObject respuesta) =>
+            {
+                lock (state.Seed.Encuestas)
+                {
+                    var encuesta = state.Seed.Encuestas.FirstOrDefault(e => State.Text(e, "Id") == id);
+                    if (encuesta == null) return Results.NotFound();
+                    foreach (var campo in new[] { "Usuario", "Satisfecho", "Estado", "Preguntas", "Observaciones" })
+                        encuesta[campo] = respuesta[campo]?.DeepClone();
+                    return Results.Json(true);
+                }
+            });
+            api.MapPut("/Ticket/CambiarEstado/{id}", (string id, JsonObject estado) => state.Change(id, t => t["Estado"] = State.Text(estado, "Estado")));
+
             // The tickets routed to a router.
             api.MapGet("/Ticket/GetByEnrrutador/{userId}", (string userId) =>
                 Results.Json(state.Where(t => State.Text(t, "IdEnrrutador") == userId), (JsonSerializerOptions)null));
@@ -250,6 +279,11 @@ namespace FieldServiceApi
         {
             var categoria = Text(Ticket(ticketId)?["ActivoLicencia"], "Categoria");
             return Seed.Categorias.FirstOrDefault(c => Text(c, "Descripcion") == categoria);
+        }
+
+        public JsonObject Encuesta(string ticketId)
+        {
+            lock (Seed.Encuestas) return (JsonObject)Seed.Encuestas.FirstOrDefault(e => Text(e, "IdTicket") == ticketId)?.DeepClone();
         }
 
         /// <summary>Stores a new ticket with the next id and code; answers its code.</summary>

@@ -3,7 +3,8 @@
 //   show                  writes what the page shows
 //   type <field>=<text>   types into the entry whose placeholder, or the label just before it, is <field>
 //   pick <title>=<item>   chooses <item> in the picker titled <title>, or after the label <title>
-//   tap <text>            taps the button showing <text>, or else the field <text> (it gets the focus)
+//   tap <text>            taps the button or the option showing <text>, or else the field <text> (it gets the focus)
+//   toggle [<label>]      flips the switch after the label <label> (or the first one)
 //   select <text>         taps the list row showing <text>
 //   back                  goes back one page
 //   <command> @ <row>     runs type/pick/tap inside a list row's card (<row>: its text or its number, from 1)
@@ -77,6 +78,12 @@ namespace Xamarin.Forms.Platform.Android
                     return "picked " + picker.Items[index];
                 case "tap":
                     var button = views.OfType<Button>().FirstOrDefault(b => Same(b.Text, arg));
+                    var option = views.OfType<RadioButton>().FirstOrDefault(r => Same(r.Content as string, arg));
+                    if (button == null && option != null)
+                    {
+                        option.IsChecked = true;
+                        return "checked " + arg;
+                    }
                     var field = button == null ? Field(views, arg) : null;
                     if (field != null && field.IsEnabled)
                     {
@@ -89,6 +96,11 @@ namespace Xamarin.Forms.Platform.Android
                     if (button == null) return "no button " + arg + (field != null ? " (" + arg + " is disabled)" : "");
                     ((IButtonController)button).SendClicked();
                     return "tapped " + arg;
+                case "toggle":
+                    var toggle = views.OfType<Switch>().FirstOrDefault(t => arg.Length == 0 || Same(LabelBefore(views, t), arg));
+                    if (toggle == null) return "no switch " + arg;
+                    toggle.IsToggled = !toggle.IsToggled;
+                    return "switched " + (toggle.IsToggled ? "on" : "off");
                 case "select":
                     foreach (var list in views.OfType<ListView>())
                     {
@@ -104,7 +116,7 @@ namespace Xamarin.Forms.Platform.Android
                     nav.PopAsync();
                     return "back";
                 default:
-                    return "unknown command " + verb + " (show, type, pick, tap, select, back)";
+                    return "unknown command " + verb + " (show, type, pick, tap, toggle, select, back)";
             }
         }
 
@@ -112,7 +124,7 @@ namespace Xamarin.Forms.Platform.Android
             views.OfType<InputView>().FirstOrDefault(e => Same(e.Placeholder, name) || Same(LabelBefore(views, e)?.TrimEnd(':'), name));
 
         static string LabelBefore(List<Element> views, Element view) =>
-            views.Take(views.IndexOf(view)).LastOrDefault(v => v is Label || v is InputView || v is Picker) is Label label ? label.Text : null;
+            views.Take(views.IndexOf(view)).LastOrDefault(v => v is Label || v is InputView || v is Picker || v is Switch) is Label label ? label.Text : null;
 
         static bool Same(string a, string b) => string.Equals(a?.Trim(), b?.Trim(), StringComparison.OrdinalIgnoreCase);
 
@@ -179,6 +191,9 @@ namespace Xamarin.Forms.Platform.Android
                 case Label l when !string.IsNullOrEmpty(l.Text): return "label: " + l.Text;
                 case SearchBar b: return "search " + b.Placeholder + ": " + b.Text;
                 case Entry e: return "field " + e.Placeholder + ": " + (e.IsPassword && !string.IsNullOrEmpty(e.Text) ? "****" : e.Text) + (e.IsEnabled ? "" : " (disabled)");
+                case Editor e: return "field " + LabelBefore(Walk(e.Parent).ToList(), e) + ": " + e.Text;
+                case RadioButton r: return "option: " + r.Content + (r.IsChecked ? " (checked)" : "");
+                case Switch t: return "switch: " + (t.IsToggled ? "on" : "off");
                 case Picker p: return "picker " + p.Title + ": " + (p.SelectedIndex >= 0 ? p.Items[p.SelectedIndex] : "-") + " [" + string.Join(", ", p.Items) + "]" + (p.IsEnabled ? "" : " (disabled)");
                 case Button b when !string.IsNullOrEmpty(b.Text): return "button: " + b.Text;
                 case ListView list: return "list: " + string.Join(" | ", Items(list).Select(RowText));
