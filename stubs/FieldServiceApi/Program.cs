@@ -208,6 +208,15 @@ namespace FieldServiceApi
                 t["FechaInicio"] = DateTime.UtcNow;
             }));
 
+            // A solution closes the ticket; its photos, causes, symptoms and spare parts stay with it.
+            api.MapPut("/Ticket/ResolverTicketMobile/{id}", (string id, JsonObject solucion) => state.Change(id, t =>
+            {
+                t["Estado"] = "Cerrado";
+                t["FechaFinal"] = DateTime.UtcNow;
+                t["Solucion"] = solucion.DeepClone();
+                t["DescripcionSolucion"] = State.Text(solucion, "DescripcionSolucion");
+            }));
+
             api.MapPut("/Ticket/CrearImpedimento/{id}", (string id, JsonObject impedimento) => state.Change(id, t =>
             {
                 t["Estado"] = "Pendiente";

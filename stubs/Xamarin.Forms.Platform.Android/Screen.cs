@@ -2,9 +2,11 @@
 // standard input one line at a time, so a person can use the app from the start command.
 //   show                  writes what the page shows
 //   type <field>=<text>   types into the entry whose placeholder, or the label just before it, is <field>
+//   type <text>           types into the first field (in a row's card: its field)
 //   pick <title>=<item>   chooses <item> in the picker titled <title>, or after the label <title>
 //   tap <text>            taps the button or the option showing <text>, or else the field <text> (it gets the focus)
-//   toggle [<label>]      flips the switch after the label <label> (or the first one)
+//                         or the picture under the label <text>
+//   toggle [<label>]      flips the switch or check box after the label <label> (or the first one)
 //   select <text>         taps the list row showing <text>
 //   back                  goes back one page
 //   <command> @ <row>     runs type/pick/tap inside a list row's card (<row>: its text or its number, from 1)
@@ -63,10 +65,10 @@ namespace Xamarin.Forms.Platform.Android
                     foreach (var text in views.Select(Describe).Where(t => t != null)) Console.WriteLine("  " + text);
                     return "shown";
                 case "type":
-                    var entry = Field(views, split[0]);
+                    var entry = split.Length == 1 ? views.OfType<InputView>().FirstOrDefault() : Field(views, split[0]);
                     if (entry == null) return "no field " + split[0];
                     if (!entry.IsEnabled) return split[0] + " is disabled";
-                    entry.Text = split.Length > 1 ? split[1] : "";
+                    entry.Text = split[split.Length - 1];
                     return "typed into " + split[0];
                 case "pick":
                     var picker = views.OfType<Picker>().FirstOrDefault(p => Same(p.Title, split[0]) || Same(LabelBefore(views, p)?.TrimEnd(':'), split[0]));
@@ -93,14 +95,23 @@ namespace Xamarin.Forms.Platform.Android
                         field.SetValue(focused, false);
                         return "touched " + arg;
                     }
+                    var picture = views.OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && Same(LabelBefore(views, v)?.TrimEnd(':'), arg));
+                    if (button == null && picture != null)
+                    {
+                        var gesture = picture.GestureRecognizers.OfType<TapGestureRecognizer>().First();
+                        gesture.Command?.Execute(gesture.CommandParameter);
+                        return "tapped " + arg;
+                    }
                     if (button == null) return "no button " + arg + (field != null ? " (" + arg + " is disabled)" : "");
                     ((IButtonController)button).SendClicked();
                     return "tapped " + arg;
                 case "toggle":
-                    var toggle = views.OfType<Switch>().FirstOrDefault(t => arg.Length == 0 || Same(LabelBefore(views, t), arg));
+                    var toggle = views.OfType<View>().FirstOrDefault(t => (t is Switch || Checked(t) != null) && (arg.Length == 0 || Same(LabelBefore(views, t), arg)));
                     if (toggle == null) return "no switch " + arg;
-                    toggle.IsToggled = !toggle.IsToggled;
-                    return "switched " + (toggle.IsToggled ? "on" : "off");
+                    if (toggle is Switch sw) sw.IsToggled = !sw.IsToggled;
+                    else Checked(toggle).SetValue(toggle, !(bool)Checked(toggle).GetValue(toggle));
+                    var now = toggle is Switch on ? on.IsToggled : (bool)Checked(toggle).GetValue(toggle);
+                    return "switched " + (now ? "on" : "off");
                 case "select":
                     foreach (var list in views.OfType<ListView>())
                     {
@@ -119,6 +130,9 @@ namespace Xamarin.Forms.Platform.Android
                     return "unknown command " + verb + " (show, type, pick, tap, toggle, select, back)";
             }
         }
+
+        /// <summary>A check box's Checked property (check boxes come from other libraries).</summary>
+        static PropertyInfo Checked(View view) => view.GetType().GetProperty("Checked") is PropertyInfo p && p.PropertyType == typeof(bool) ? p : null;
 
         static InputView Field(List<Element> views, string name) =>
             views.OfType<InputView>().FirstOrDefault(e => Same(e.Placeholder, name) || Same(LabelBefore(views, e)?.TrimEnd(':'), name));
@@ -175,7 +189,7 @@ namespace Xamarin.Forms.Platform.Android
 
         static string RowText(object item)
         {
-            foreach (var name in new[] { "Text", "Descripcion", "TicketDescripcion", "Name", "Nombre" })
+            foreach (var name in new[] { "Text", "Descripcion", "TicketDescripcion", "Name", "Nombre", "CodigoManguera" })
             {
                 var value = item.GetType().GetProperty(name)?.GetValue(item);
                 if (value != null) return value.ToString();
@@ -194,6 +208,7 @@ namespace Xamarin.Forms.Platform.Android
                 case Editor e: return "field " + LabelBefore(Walk(e.Parent).ToList(), e) + ": " + e.Text;
                 case RadioButton r: return "option: " + r.Content + (r.IsChecked ? " (checked)" : "");
                 case Switch t: return "switch: " + (t.IsToggled ? "on" : "off");
+                case View c when Checked(c) != null: return "check: " + ((bool)Checked(c).GetValue(c) ? "on" : "off");
                 case Picker p: return "picker " + p.Title + ": " + (p.SelectedIndex >= 0 ? p.Items[p.SelectedIndex] : "-") + " [" + string.Join(", ", p.Items) + "]" + (p.IsEnabled ? "" : " (disabled)");
                 case Button b when !string.IsNullOrEmpty(b.Text): return "button: " + b.Text;
                 case ListView list: return "list: " + string.Join(" | ", Items(list).Select(RowText));
