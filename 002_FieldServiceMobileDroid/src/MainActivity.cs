@@ -233,8 +233,28 @@ namespace FieldServiceMobile.Droid
             }
         }
 
+        /// <summary>
+        /// JobConexionAPI announces each kind of work that waits for upload and the matching
+        /// service uploads it; the uploads' success messages take that work off the waiting list.
+        /// The timers check the connection (Timer_Elapsed) and the position (Timer_ElapsedGPS)
+        /// every five minutes.
+        /// </summary>
         public void SendDataTask()
         {
+            MessagingCenter.Subscribe<TareaPendiente>(this, "TareaPendienteIniciar", (message) => StartService(new Intent(this, typeof(TareaPendienteIniciarService))));
+            MessagingCenter.Subscribe<TicketSolucionModel>(this, "TicketSolucionModel", (message) => StartService(new Intent(this, typeof(TicketSolucionService))));
+            MessagingCenter.Subscribe<TareaPendiente>(this, "TareaPendienteImpedimento", (message) => StartService(new Intent(this, typeof(TareaPendienteImpedimentoService))));
+            foreach (var success in new[] { "TareaPendienteIniciarSuccess", "TicketSolucionModelSuccess", "ImpedimentoTecnicoModelSuccess" })
+            {
+                MessagingCenter.Subscribe<string>(this, success, (ids) => new ValidateDataDBViewModel().Subidas(success, ids));
+            }
+
+            timer = new System.Timers.Timer(300000);
+            timer.Elapsed += Timer_Elapsed;
+            timer.Start();
+            timerGPS = new System.Timers.Timer(300000);
+            timerGPS.Elapsed += Timer_ElapsedGPS;
+            timerGPS.Start();
         }
 
 

@@ -209,13 +209,31 @@ namespace FieldServiceApi
             }));
 
             // A solution closes the ticket; its photos, causes, symptoms and spare parts stay with it.
+            // A solution without a description is only the app's mark of work waiting to sync: accepted, nothing closes.
             api.MapPut("/Ticket/ResolverTicketMobile/{id}", (string id, JsonObject solucion) => state.Change(id, t =>
             {
+                if (string.IsNullOrEmpty(State.Text(solucion, "DescripcionSolucion"))) return;
                 t["Estado"] = "Cerrado";
                 t["FechaFinal"] = DateTime.UtcNow;
                 t["Solucion"] = solucion.DeepClone();
                 t["DescripcionSolucion"] = State.Text(solucion, "DescripcionSolucion");
             }));
+
+            // Impediments recorded offline, each with its ticket's id.
+            api.MapPost("/Ticket/SincronizarImpedimentos/", (List<JsonObject> impedimentos) =>
+            {
+                if (impedimentos.Any(i => state.Ticket(State.Text(i, "Id")) == null)) return Results.Json(false);
+                foreach (var impedimento in impedimentos)
+                {
+                    state.Change(State.Text(impedimento, "Id"), t =>
+                    {
+                        t["Estado"] = "Pendiente";
+                        t["EsImpedimento"] = true;
+                        State.Append(t, "Impedimento", impedimento);
+                    });
+                }
+                return Results.Json(true);
+            });
 
             api.MapPut("/Ticket/CrearImpedimento/{id}", (string id, JsonObject impedimento) => state.Change(id, t =>
             {

@@ -176,6 +176,14 @@ namespace Android.Runtime
                 && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(action)));
         }
 
+        static readonly List<Action> jobs = new List<Action>();
+
+        /// <summary>Runs every scheduled job now, as a developer forces them on a device (adb shell cmd jobscheduler run).</summary>
+        public static void RunJobs()
+        {
+            lock (gate) foreach (var run in jobs) Looper.MainLooper.Post(run);
+        }
+
         internal static void Schedule(Android.App.Job.JobInfo job)
         {
             var type = job.Service.Class.Type;
@@ -187,6 +195,7 @@ namespace Android.Runtime
                 service.OnStartJob(parameters);
             };
             Looper.MainLooper.Post(run);
+            lock (gate) jobs.Add(run);
             if (job.IntervalMillis > 0)
                 lock (gate) jobTimers.Add(new Timer(_ => Looper.MainLooper.Post(run), null, job.IntervalMillis, job.IntervalMillis));
         }

@@ -9,6 +9,7 @@
 //   toggle [<label>]      flips the switch or check box after the label <label> (or the first one)
 //   select <text>         taps the list row showing <text>
 //   back                  goes back one page
+//   jobs                  runs the scheduled background jobs now (as adb's jobscheduler run does)
 //   <command> @ <row>     runs type/pick/tap inside a list row's card (<row>: its text or its number, from 1)
 using System;
 using System.Collections;
@@ -121,13 +122,16 @@ namespace Xamarin.Forms.Platform.Android
                         return "selected " + arg;
                     }
                     return "no row " + arg;
+                case "jobs":
+                    global::Android.Runtime.AndroidHost.RunJobs();
+                    return "jobs run";
                 case "back":
                     var nav = Navigation(app);
                     if (nav == null || nav.NavigationStack.Count < 2) return "nothing to go back to";
                     nav.PopAsync();
                     return "back";
                 default:
-                    return "unknown command " + verb + " (show, type, pick, tap, toggle, select, back)";
+                    return "unknown command " + verb + " (show, type, pick, tap, toggle, select, back, jobs)";
             }
         }
 

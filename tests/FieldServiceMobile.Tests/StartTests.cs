@@ -34,10 +34,9 @@ namespace FieldServiceMobile.Tests
         [Fact]
         public void PendingUploadsAreFoundByKind()
         {
-            AppHost.Start();
+            TareaPendienteTests.FreshStart();
             var data = new DataService();
             var validate = new ValidateDataDBViewModel();
-            foreach (var tarea in data.Get<TareaPendiente>(false)) data.DeleteRecursive(tarea, false);
             Assert.False(validate.ValidateDataStartTask().Result);
             Assert.False(validate.ValidateDataImpedimentTask().Result);
 

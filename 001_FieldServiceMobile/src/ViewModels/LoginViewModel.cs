@@ -716,7 +716,7 @@ namespace FieldServiceMobile.ViewModels
             try
             {
                 await LoadTareasDBPendintes();
-                await LoadTareasDBPendintesAsinc();
+                App.CantidadRegistrosPendientesSincronizar = await LoadTareasDBPendintesAsinc();
                 Device.StartTimer(TimeSpan.FromMinutes(2), () =>
                     {
                         Device.BeginInvokeOnMainThread(async () =>

@@ -1,13 +1,18 @@
 using Android.App;
 using Android.App.Job;
+using Android.Content;
 
 namespace FieldServiceMobile.Droid.Services.JobServices
 {
     [Service(Name = "com.fieldservice.JobServiceIniciarTarea", Permission = "android.permission.BIND_JOB_SERVICE")]
     public class JobServiceIniciarTarea : JobService
     {
+        /// <summary>Broadcasts for its upload, as JobServiceField does; the receiver starts the service.</summary>
         public override bool OnStartJob(JobParameters @params)
         {
+            var broadcastIntent = new Intent(JobHelpers.FieldJobActionKey);
+            broadcastIntent.PutExtra(JobHelpers.FieldJobResultKey, "IniciarReceiver");
+            BaseContext.SendBroadcast(broadcastIntent);
             JobFinished(@params, false);
             return false;
         }

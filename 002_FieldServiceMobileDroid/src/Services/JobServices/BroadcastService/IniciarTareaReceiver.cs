@@ -1,5 +1,6 @@
 using Android.App;
 using Android.Content;
+using FieldServiceMobile.Droid.Services;
 
 namespace FieldServiceMobile.Droid.Services.JobServices.BroadcastService
 {
@@ -15,8 +16,18 @@ namespace FieldServiceMobile.Droid.Services.JobServices.BroadcastService
             this.activity = activity;
         }
 
+        /// <summary>The start and impediment jobs' broadcasts start the upload of their kind.</summary>
         public override void OnReceive(Context context, Intent intent)
         {
+            var result = intent.GetStringExtra(JobHelpers.FieldJobResultKey);
+            if (result == "IniciarReceiver")
+            {
+                activity.StartService(new Intent(activity, typeof(TareaPendienteIniciarService)));
+            }
+            else if (result == "ImpedimentoReceiver")
+            {
+                activity.StartService(new Intent(activity, typeof(TareaPendienteImpedimentoService)));
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
 using Android.App;
 using Android.Content;
+using FieldServiceMobile.Droid.Services;
 
 namespace FieldServiceMobile.Droid.Services.JobServices.BroadcastService
 {
@@ -15,8 +16,13 @@ namespace FieldServiceMobile.Droid.Services.JobServices.BroadcastService
             this.activity = activity;
         }
 
+        /// <summary>JobServiceField's broadcast starts the upload of the stored solutions.</summary>
         public override void OnReceive(Context context, Intent intent)
         {
+            if (intent.GetStringExtra(JobHelpers.FieldJobResultKey) == "ResolverReceiver")
+            {
+                activity.StartService(new Intent(activity, typeof(TicketSolucionService)));
+            }
         }
     }
 }
