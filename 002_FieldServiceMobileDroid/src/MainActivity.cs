@@ -78,6 +78,7 @@ namespace FieldServiceMobile.Droid
             LoadApplication(new App());
             Window.SetStatusBarColor(Android.Graphics.Color.Rgb(174, 212, 0));
             SendDataTask();
+            this.ServicioUbicacion();
             this.ServicioUbicacionClose();
 
 
@@ -215,13 +216,15 @@ namespace FieldServiceMobile.Droid
                             var intent1 = new Intent(this, typeof(TecnicoUbicacionService));
                             intent1.PutExtra("EstadoGps", Constants.EnviandoGPS);
                             StartService(intent1);
-                            // From here, start requests published on "IniciarUbicacionTec" can
-                            // reach the tracking service.
+                            // Start requests published on "IniciarUbicacionTec" reach the
+                            // tracking service (subscribed once, from OnCreate on).
                             this.ServicioUbicacion();
                         }
 
 
                     }
+                    // The next tick may come once this one is done.
+                    this.timerGPS.Start();
 
 
 
@@ -278,6 +281,7 @@ namespace FieldServiceMobile.Droid
         {
             try
             {
+                MessagingCenter.Unsubscribe<string>(this, "IniciarUbicacionTec");
                 MessagingCenter.Subscribe<string>(this, "IniciarUbicacionTec", (message) =>
                 {
 

@@ -98,8 +98,9 @@ namespace FieldServiceApi
             builder.WebHost.UseUrls(url);
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamingPolicy = null);
-            var app = builder.Build();
             var state = new State(JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedFile)));
+            builder.Services.AddSingleton(state);
+            var app = builder.Build();
 
             // SSO
             app.MapPost("/api/AccountApi/GetCompanyByUser", (CompanyQuery query) =>
@@ -144,6 +145,13 @@ namespace FieldServiceApi
                 Results.Json(state.OfTecnico(userId, upcoming: false).Select(State.AsTareaPendiente), (JsonSerializerOptions)null));
             api.MapGet("/Ticket/GetSiguientesByTecnico/{userId}", (string userId) =>
                 Results.Json(state.OfTecnico(userId, upcoming: true).Select(State.AsTareaPendiente), (JsonSerializerOptions)null));
+
+            // The technicians' positions: kept in the order they arrive.
+            api.MapPost("/UsuarioUbicacion/SincronizarUbicacion/", (List<JsonObject> ubicaciones) =>
+            {
+                lock (state.Ubicaciones) state.Ubicaciones.AddRange(ubicaciones);
+                return Results.Json("Sincronización Completa.!!");
+            });
 
             // A new request: the company's sites, a site's assets with their category's causes, the zone's router.
             api.MapGet("/Sede/GetByEmpresa/{empresaId}", (string empresaId) =>
@@ -255,6 +263,7 @@ namespace FieldServiceApi
         public State(Seed seed) { Seed = seed; }
 
         public Seed Seed { get; }
+        public List<JsonObject> Ubicaciones { get; } = new List<JsonObject>();
 
         public static readonly string[] Abiertos = { "Programado", "En Proceso", "Retrasado" };
 

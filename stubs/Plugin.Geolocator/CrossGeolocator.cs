@@ -39,18 +39,24 @@ namespace Plugin.Geolocator
             public Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false)
             {
                 if (!IsGeolocationEnabled) throw new InvalidOperationException("GPS is off");
+                last = Setting() ?? throw new TimeoutException("No position fix (FIELDSERVICE_POSITION is not set)");
+                return Task.FromResult(last);
+            }
+
+            /// <summary>The last fix, or the one the device had before the app asked (the setting).</summary>
+            public Task<Position> GetLastKnownLocationAsync() => Task.FromResult(last ?? Setting());
+
+            static Position Setting()
+            {
                 var setting = Environment.GetEnvironmentVariable("FIELDSERVICE_POSITION");
-                if (string.IsNullOrEmpty(setting)) throw new TimeoutException("No position fix (FIELDSERVICE_POSITION is not set)");
+                if (string.IsNullOrEmpty(setting)) return null;
                 var parts = setting.Split(',');
-                last = new Position
+                return new Position
                 {
                     Latitude = double.Parse(parts[0], CultureInfo.InvariantCulture),
                     Longitude = double.Parse(parts[1], CultureInfo.InvariantCulture)
                 };
-                return Task.FromResult(last);
             }
-
-            public Task<Position> GetLastKnownLocationAsync() => Task.FromResult(last);
         }
     }
 }

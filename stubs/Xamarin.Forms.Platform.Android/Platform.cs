@@ -25,7 +25,13 @@ namespace Xamarin.Forms
         public static bool IsInitialized { get; private set; }
         public static void Init(Context activity, Bundle bundle)
         {
-            if (IsInitialized) return;
+            if (IsInitialized)
+            {
+                // On a device the activity is created once per process: a second start is a new
+                // process, which holds none of the last one's message subscriptions.
+                typeof(MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.Invoke(null, null);
+                return;
+            }
             Device.PlatformServices = new Platform.Android.AndroidPlatformServices();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.SystemResourcesProvider>();

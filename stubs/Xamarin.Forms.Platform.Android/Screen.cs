@@ -9,6 +9,7 @@
 //   toggle [<label>]      flips the switch or check box after the label <label> (or the first one)
 //   select <text>         taps the list row showing <text>
 //   back                  goes back one page
+//   gps on|off            turns the device's GPS on or off (FIELDSERVICE_GPS); the system broadcasts the change
 //   jobs                  runs the scheduled background jobs now (as adb's jobscheduler run does)
 //   <command> @ <row>     runs type/pick/tap inside a list row's card (<row>: its text or its number, from 1)
 using System;
@@ -122,6 +123,10 @@ namespace Xamarin.Forms.Platform.Android
                         return "selected " + arg;
                     }
                     return "no row " + arg;
+                case "gps":
+                    Environment.SetEnvironmentVariable("FIELDSERVICE_GPS", arg);
+                    global::Android.Runtime.AndroidHost.SendSystemBroadcast("android.location.PROVIDERS_CHANGED");
+                    return "gps " + arg;
                 case "jobs":
                     global::Android.Runtime.AndroidHost.RunJobs();
                     return "jobs run";
@@ -131,7 +136,7 @@ namespace Xamarin.Forms.Platform.Android
                     nav.PopAsync();
                     return "back";
                 default:
-                    return "unknown command " + verb + " (show, type, pick, tap, toggle, select, back, jobs)";
+                    return "unknown command " + verb + " (show, type, pick, tap, toggle, select, back, gps, jobs)";
             }
         }
 

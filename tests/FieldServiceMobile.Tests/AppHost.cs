@@ -27,6 +27,9 @@ namespace FieldServiceMobile.Tests
 
         public static string ApiUrl { get; private set; }
 
+        /// <summary>What the replacement holds.</summary>
+        public static FieldServiceApi.State Api => (FieldServiceApi.State)api.Services.GetService(typeof(FieldServiceApi.State));
+
         public static string Output { get { lock (output) return output.ToString(); } }
 
         public static void Start()

@@ -75,6 +75,7 @@ namespace FieldServiceMobile.Tests
             Assert.True(AppHost.WaitFor(() => AppHost.CurrentPage is LoginPage, TimeSpan.FromSeconds(10)));
             Assert.False(App.EstadoSesionUser);
             Assert.True(AppHost.WaitFor(() => !new DataService().Get<LoginCompanyUserModel>(false).Single().EstadoSesion, TimeSpan.FromSeconds(20)), AppHost.Output);
+            Assert.Contains(new DataService().Get<UsuarioUbicacionModel>(false), u => u.EstadoGPS == Constants.FinSesionGPS);
         }
     }
 }

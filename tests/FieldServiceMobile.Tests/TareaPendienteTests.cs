@@ -20,7 +20,10 @@ namespace FieldServiceMobile.Tests
             AppHost.Start();
             AppHost.Reset();
             var data = new DataService();
-            foreach (var tarea in data.Get<TareaPendiente>(false)) data.DeleteRecursive(tarea, false);
+            data.DropTable<TareaPendiente>();
+            data.DropTable<SedeActivoLicenciaModel>();
+            data.DropTable<ActivoLicenciaModel>();
+            data.DropTable<ImpedimentoTecnicoModel>();
             foreach (var solucion in data.Get<TicketSolucionModel>(false)) data.DeleteRecursive(solucion, true);
         }
 
