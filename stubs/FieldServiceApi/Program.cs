@@ -23,6 +23,8 @@ namespace FieldServiceApi
         public List<Company> Companies { get; set; } = new List<Company>();
         public List<User> Users { get; set; } = new List<User>();
         public List<Prioridad> Prioridades { get; set; } = new List<Prioridad>();
+        /// <summary>The app store: the version it offers of each package.</summary>
+        public Dictionary<string, string> Store { get; set; } = new Dictionary<string, string>();
         /// <summary>Tickets as the API answers them (Sede, ActivoLicencia, UsuarioCreador, Tecnico nested).</summary>
         public List<JsonObject> Tickets { get; set; } = new List<JsonObject>();
         /// <summary>Asset categories with their causes (CatalogoFallas) and symptoms.</summary>
@@ -101,6 +103,11 @@ namespace FieldServiceApi
             var state = new State(JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedFile)));
             builder.Services.AddSingleton(state);
             var app = builder.Build();
+
+            // The app store's page of a package (a plain stand-in): its current version.
+            app.MapGet("/store/apps/details", (string id) => state.Seed.Store.TryGetValue(id ?? "", out var version)
+                ? Results.Content("<html><body><h1>" + id + "</h1><div itemprop=\"softwareVersion\">" + version + "</div></body></html>", "text/html")
+                : Results.NotFound());
 
             // SSO
             app.MapPost("/api/AccountApi/GetCompanyByUser", (CompanyQuery query) =>

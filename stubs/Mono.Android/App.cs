@@ -29,6 +29,9 @@ namespace Android.Content
         }
 
         public virtual void StartActivity(Intent intent) => AndroidHost.StartActivity(intent);
+        /// <summary>The package and version of src/AndroidManifest.xml, which ships beside the app.</summary>
+        public virtual string PackageName => AndroidHost.Manifest.Attribute("package").Value;
+        public virtual Android.Content.PM.PackageManager PackageManager => new Android.Content.PM.PackageManager();
         public virtual ComponentName StartService(Intent service) { AndroidHost.StartService(service); return null; }
         public virtual void SendBroadcast(Intent intent) => AndroidHost.SendBroadcast(this, intent);
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
@@ -44,7 +47,11 @@ namespace Android.Content
     {
         readonly Dictionary<string, string> extras = new Dictionary<string, string>();
 
+        public const string ActionView = "android.intent.action.VIEW";
+
         public Intent(string action) { Action = action; }
+        public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
+        public Android.Net.Uri Data { get; }
         public Intent(Context packageContext, Type type) { ComponentType = type; }
 
         public string Action { get; set; }
@@ -87,6 +94,32 @@ namespace Android.Content.PM
 {
     [Flags]
     public enum ConfigChanges { Orientation = 128, ScreenSize = 1024 }
+
+    public class PackageInfo
+    {
+        public string VersionName { get; set; }
+    }
+
+    public class PackageManager
+    {
+        public PackageInfo GetPackageInfo(string packageName, int flags)
+        {
+            var android = (System.Xml.Linq.XNamespace)"http://schemas.android.com/apk/res/android";
+            if (packageName != Android.App.Application.Context.PackageName) throw new ArgumentException("Package not installed: " + packageName);
+            return new PackageInfo { VersionName = AndroidHost.Manifest.Attribute(android + "versionName").Value };
+        }
+    }
+}
+
+namespace Android.Net
+{
+    public class Uri
+    {
+        readonly string text;
+        Uri(string text) { this.text = text; }
+        public static Uri Parse(string uriString) => new Uri(uriString);
+        public override string ToString() => text;
+    }
 }
 
 namespace Android.App
@@ -140,10 +173,16 @@ namespace Android.App
     [Flags]
     public enum StartCommandFlags { Redelivery = 1, Retry = 2 }
 
+    /// <summary>Shown, it is written out with its button; the touch screen taps the button (AndroidHost.TapDialogButton).</summary>
     public class Dialog
     {
-        internal string Title, Message;
-        public void Show() => Console.WriteLine("[dialog] " + Title + ": " + Message);
+        internal string Title, Message, PositiveText;
+        internal EventHandler<DialogClickEventArgs> Positive;
+        public void Show()
+        {
+            Console.WriteLine("[dialog] " + Title + ": " + Message + (PositiveText == null ? "" : " [" + PositiveText + "]"));
+            AndroidHost.Shown = this;
+        }
     }
 
     public class AlertDialog : Dialog
@@ -154,7 +193,12 @@ namespace Android.App
             public Builder(Context context) { }
             public Builder SetTitle(string title) { dialog.Title = title; return this; }
             public Builder SetMessage(string message) { dialog.Message = message; return this; }
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => this;
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
+            {
+                dialog.PositiveText = text;
+                dialog.Positive = handler;
+                return this;
+            }
             public AlertDialog Create() => dialog;
         }
     }

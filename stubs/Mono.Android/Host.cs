@@ -118,8 +118,31 @@ namespace Android.Runtime
             StartActivity(new Intent(Android.App.Application.Context, launcher));
         }
 
+        /// <summary>The app's manifest (src/AndroidManifest.xml, copied beside the app).</summary>
+        internal static System.Xml.Linq.XElement Manifest =>
+            System.Xml.Linq.XElement.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml"));
+
+        /// <summary>The dialog on screen, until one of its buttons is tapped.</summary>
+        internal static Android.App.Dialog Shown;
+
+        /// <summary>Taps the button of the dialog on screen; false when no dialog shows that button.</summary>
+        public static bool TapDialogButton(string text)
+        {
+            var dialog = Shown;
+            if (dialog == null || !string.Equals(dialog.PositiveText, text, StringComparison.OrdinalIgnoreCase)) return false;
+            Shown = null;
+            dialog.Positive?.Invoke(dialog, new DialogClickEventArgs());
+            return true;
+        }
+
         internal static void StartActivity(Intent intent)
         {
+            if (intent.ComponentType == null)
+            {
+                // An intent for another app (the store, a browser): the system hands it over.
+                Console.WriteLine("[intent] " + intent.Action + " " + intent.Data);
+                return;
+            }
             Looper.MainLooper.Post(() =>
             {
                 var activity = (Activity)Activator.CreateInstance(intent.ComponentType);

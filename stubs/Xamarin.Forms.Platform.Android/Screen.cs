@@ -4,7 +4,7 @@
 //   type <field>=<text>   types into the entry whose placeholder, or the label just before it, is <field>
 //   type <text>           types into the first field (in a row's card: its field)
 //   pick <title>=<item>   chooses <item> in the picker titled <title>, or after the label <title>
-//   tap <text>            taps the button or the option showing <text>, or else the field <text> (it gets the focus)
+//   tap <text>            taps the Android dialog's button, or the button or the option showing <text>, or else the field <text> (it gets the focus)
 //                         or the picture under the label <text>
 //   toggle [<label>]      flips the switch or check box after the label <label> (or the first one)
 //   select <text>         taps the list row showing <text>
@@ -81,6 +81,7 @@ namespace Xamarin.Forms.Platform.Android
                     picker.SelectedIndex = index;
                     return "picked " + picker.Items[index];
                 case "tap":
+                    if (global::Android.Runtime.AndroidHost.TapDialogButton(arg)) return "tapped " + arg;
                     var button = views.OfType<Button>().FirstOrDefault(b => Same(b.Text, arg));
                     var option = views.OfType<RadioButton>().FirstOrDefault(r => Same(r.Content as string, arg));
                     if (button == null && option != null)

@@ -67,6 +67,7 @@ namespace FieldServiceMobile.Tests
         {
             Constants.UrlSSO = ApiUrl + "/api/AccountApi";
             Constants.UrlFieldService = ApiUrl;
+            FieldServiceMobile.Droid.Implementations.LatestVersionImplementation.UrlStore = ApiUrl + "/store/apps/details?id=";
         }
 
         /// <summary>The app's servers do not answer (nothing listens on port 9 here).</summary>

@@ -20,6 +20,39 @@ namespace FieldServiceMobile.Tests
             Assert.StartsWith("[activity] SplashScreen\n[activity] MainActivity\n[page] LoginPage\n", AppHost.Output.Replace("\r\n", "\n"));
         }
 
+        /// <summary>Starts the app again, as the launcher does, and waits for its login page.</summary>
+        static int Relaunch()
+        {
+            var mark = AppHost.Output.Length;
+            var before = Application.Current;
+            Android.Runtime.AndroidHost.Launch(typeof(FieldServiceMobile.Droid.SplashScreen).Assembly);
+            Assert.True(AppHost.WaitFor(() => Application.Current != before && AppHost.CurrentPage is LoginPage, TimeSpan.FromSeconds(20)));
+            return mark;
+        }
+
+        [Fact]
+        public void ANewerVersionInTheStoreOffersTheUpdate()
+        {
+            AppHost.Start();
+            AppHost.Reset();
+            var mark = Relaunch();
+            Assert.True(AppHost.WaitForOutput(mark, "[dialog] Actualizar Versión: Usted no cuenta con la ultima versión de la aplicación [Actualizar]"), AppHost.Output);
+
+            mark = AppHost.Output.Length;
+            AppHost.OnMain(() => Assert.True(Android.Runtime.AndroidHost.TapDialogButton("Actualizar")));
+            Assert.True(AppHost.WaitForOutput(mark, "[intent] android.intent.action.VIEW market://details?id=com.fieldservice.mobile"), AppHost.Output);
+        }
+
+        [Fact]
+        public void AnEqualVersionInTheStoreShowsNothing()
+        {
+            AppHost.Start();
+            AppHost.Reset();
+            AppHost.Api.Seed.Store["com.fieldservice.mobile"] = "1.0";
+            var mark = Relaunch();
+            Assert.False(AppHost.WaitFor(() => AppHost.Output.IndexOf("[dialog] Actualizar", mark, StringComparison.Ordinal) >= 0, TimeSpan.FromSeconds(3)));
+        }
+
         [Theory]
         [InlineData("CrearSolicitud", typeof(CrearSolicitudPage))]
         [InlineData("TareaPendienteSync", typeof(TareasPendientesSyncPage))]
