@@ -244,7 +244,10 @@ namespace FieldServiceApi
                     {
                         t["Estado"] = "Pendiente";
                         t["EsImpedimento"] = true;
-                        State.Append(t, "Impedimento", impedimento);
+                        // The Id names the ticket; the impediment is kept as CrearImpedimento keeps it.
+                        var item = (JsonObject)impedimento.DeepClone();
+                        item.Remove("Id");
+                        State.Append(t, "Impedimento", item);
                     });
                 }
                 return Results.Json(true);
