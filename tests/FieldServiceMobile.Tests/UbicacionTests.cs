@@ -31,13 +31,13 @@ namespace FieldServiceMobile.Tests
             TareaPendienteTests.FreshStart();
             new DataService().DropTable<UsuarioUbicacionModel>();
             LoginTests.LogInOnline(LoginTests.Tecnico, LoginTests.TecnicoPassword, "1001");
+            Assert.True(AppHost.WaitFor(() => Recibidas(Constants.InicioGPS) == 1, TimeSpan.FromSeconds(10)), AppHost.Output);
         }
 
         [Fact]
         public void LoggingInPostsOneStartPosition()
         {
             LogIn();
-            Assert.True(AppHost.WaitFor(() => Recibidas(Constants.InicioGPS) == 1, TimeSpan.FromSeconds(10)), AppHost.Output);
             var ubicacion = AppHost.Api.Ubicaciones.Single();
             Assert.Equal("usr-tec-1", (string)ubicacion["Usuario"]["Id"]);
             Assert.Equal(new[] { -74.0817, 4.6097 }, ubicacion["Location"]["Coordinates"].AsArray().Select(c => (double)c));

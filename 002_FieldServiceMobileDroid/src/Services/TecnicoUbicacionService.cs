@@ -49,11 +49,13 @@ namespace FieldServiceMobile.Droid.Services
                     // The connection check runs first, but its result only matters on the
                     // InicioGPS branch.
                     Response connection = await apiService.CheckConnection();
-                    var newUbicacion = await ubicacion.GetUbicacion(Estado, null);
+                    // The state of this start command: Estado belongs to the one service instance,
+                    // which a later start command may already have changed.
+                    var newUbicacion = await ubicacion.GetUbicacion(estado, null);
 
                     // Any state other than InicioGPS, including a null extra, is saved to the
                     // local database and not sent.
-                    if (Estado != Constants.InicioGPS)
+                    if (estado != Constants.InicioGPS)
                     {
                         ubicacion.GuardarUbicacionDB(newUbicacion).Wait();
                     }
