@@ -89,18 +89,20 @@ namespace FieldServiceApi
         public static void Main(string[] args)
         {
             var url = Environment.GetEnvironmentVariable("FIELDSERVICE_API_URL") ?? DefaultUrl;
-            var app = Create(url, Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            var app = Create(url, Path.Combine(AppContext.BaseDirectory, "seed.json"),
+                Environment.GetEnvironmentVariable("FIELDSERVICE_API_TOKENS") ?? Path.Combine(Path.GetTempPath(), "fieldservice-api-tokens.json"));
             Console.WriteLine("FieldServiceApi listening on " + url);
             app.Run();
         }
 
-        public static WebApplication Create(string url, string seedFile)
+        /// <summary>The tokens it issues are kept in tokensFile, so they outlive a restart, as a real sign-in server's do.</summary>
+        public static WebApplication Create(string url, string seedFile, string tokensFile)
         {
             var builder = WebApplication.CreateSlimBuilder();
             builder.WebHost.UseUrls(url);
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamingPolicy = null);
-            var state = new State(JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedFile)));
+            var state = new State(JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedFile)), tokensFile);
             builder.Services.AddSingleton(state);
             var app = builder.Build();
 
@@ -270,7 +272,19 @@ namespace FieldServiceApi
     {
         readonly ConcurrentDictionary<string, User> tokens = new ConcurrentDictionary<string, User>();
 
-        public State(Seed seed) { Seed = seed; }
+        readonly string tokensFile;
+
+        public State(Seed seed, string tokensFile)
+        {
+            Seed = seed;
+            this.tokensFile = tokensFile;
+            if (!File.Exists(tokensFile)) return;
+            foreach (var issued in JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(tokensFile)))
+            {
+                var user = Users.FirstOrDefault(u => u.UserID == issued.Value);
+                if (user != null) tokens[issued.Key] = user;
+            }
+        }
 
         public Seed Seed { get; }
         public List<JsonObject> Ubicaciones { get; } = new List<JsonObject>();
@@ -363,6 +377,7 @@ namespace FieldServiceApi
         {
             var token = Convert.ToBase64String(Guid.NewGuid().ToByteArray()) + Convert.ToBase64String(Guid.NewGuid().ToByteArray());
             tokens[token] = user;
+            lock (tokens) File.WriteAllText(tokensFile, JsonSerializer.Serialize(tokens.ToDictionary(t => t.Key, t => t.Value.UserID)));
             return token;
         }
 

@@ -53,11 +53,12 @@ namespace FieldServiceMobile.Tests
             }
         }
 
-        /// <summary>The replacement starts again from seed.json (its tokens are gone: sign in again) and the app's servers are it.</summary>
+        /// <summary>A new replacement from seed.json, which knows none of the tokens issued before (sign in again); the app's servers are it.</summary>
         public static void Reset()
         {
             api?.StopAsync().Wait();
-            api = FieldServiceApi.Server.Create(ApiUrl, Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            api = FieldServiceApi.Server.Create(ApiUrl, Path.Combine(AppContext.BaseDirectory, "seed.json"),
+                Path.Combine(Path.GetTempPath(), "fsm-tokens-" + Guid.NewGuid().ToString("N") + ".json"));
             api.StartAsync().Wait();
             Online();
         }
