@@ -108,7 +108,7 @@ namespace FieldServiceApi
 
             // The app store's page of a package (a plain stand-in): its current version.
             app.MapGet("/store/apps/details", (string id) => state.Seed.Store.TryGetValue(id ?? "", out var version)
-                ? Results.Content("<html><body><h1>" + id + "</h1><div itemprop=\"softwareVersion\">" + version + "</div></body></html>", "text/html")
+                ? Results.Content("<html><body><div itemprop=\"softwareVersion\">" + version + "</div></body></html>", "text/html")
                 : Results.NotFound());
 
             // SSO
