@@ -1,8 +1,5 @@
 using FieldServiceMobile.Models;
-using FieldServiceMobile.Services;
 using FieldServiceMobile.Services.OffLine;
-using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -15,59 +12,15 @@ namespace FieldServiceMobile.ViewModels
     /// its waiting work (Services/OffLine) when there is a connection; the uploads' success
     /// messages, which MainActivity handles, take it off the list.
     /// </summary>
-    public class TareasPendientesSyncViemModel : INotifyPropertyChanged
+    public class TareasPendientesSyncViemModel : TareaPendienteViewModel
     {
-        #region Event
-        public event PropertyChangedEventHandler PropertyChanged;
-        #endregion
-
-        #region Services
-        ApiService apiService = new ApiService();
-        DialogService dialogService = new DialogService();
-        #endregion
-
-        #region Attributes
-        ObservableCollection<TareaPendiente> _items;
-        bool _isBusy;
-        bool _IsVisibleNotTask;
-        bool _isVisibleList;
-        #endregion
-
         #region Constructor
-        public TareasPendientesSyncViemModel()
+        public TareasPendientesSyncViemModel() : base(false)
         {
-            LoadTareas();
-        }
-        #endregion
-
-        #region Property
-        public ObservableCollection<TareaPendiente> Items
-        {
-            get { return _items; }
-            set { _items = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Items))); }
-        }
-        public bool IsBusy
-        {
-            get { return _isBusy; }
-            set { _isBusy = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsBusy))); }
-        }
-        public bool IsVisibleNotTask
-        {
-            get { return _IsVisibleNotTask; }
-            set { _IsVisibleNotTask = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsVisibleNotTask))); }
-        }
-        public bool isVisibleList
-        {
-            get { return _isVisibleList; }
-            set { _isVisibleList = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(isVisibleList))); }
         }
         #endregion
 
         #region Command
-        public ICommand RefreshListCommand
-        {
-            get { return new Command(LoadTareas); }
-        }
         public ICommand SendTaskCommand
         {
             get { return new Command<TareaPendiente>(async (tarea) => await SendTask(tarea)); }
@@ -75,13 +28,10 @@ namespace FieldServiceMobile.ViewModels
         #endregion
 
         #region Method
-        void LoadTareas()
+        protected override Task LoadTareas()
         {
-            var tareas = new ValidateDataDBViewModel().TareasPorSincronizar();
-            Items = new ObservableCollection<TareaPendiente>(tareas);
-            isVisibleList = tareas.Count > 0;
-            IsVisibleNotTask = tareas.Count == 0;
-            IsBusy = false;
+            Mostrar(new ValidateDataDBViewModel().TareasPorSincronizar());
+            return Task.CompletedTask;
         }
 
         async Task SendTask(TareaPendiente tarea)
@@ -102,7 +52,7 @@ namespace FieldServiceMobile.ViewModels
                 await new TicketSolutionOffLine().TicketOffLine(CancellationToken.None);
             }
             // Queued after the upload's success message, which takes the sent work off the list.
-            Device.BeginInvokeOnMainThread(LoadTareas);
+            Device.BeginInvokeOnMainThread(async () => await LoadTareas());
         }
         #endregion
     }
