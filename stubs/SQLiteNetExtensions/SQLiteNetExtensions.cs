@@ -125,6 +125,8 @@ namespace SQLiteNetExtensions.Extensions
                 .Select(x =>
                 {
                     var isList = x.p.PropertyType.IsGenericType && typeof(IEnumerable).IsAssignableFrom(x.p.PropertyType);
+                    if (x.a is OneToManyAttribute && !isList)
+                        throw new InvalidOperationException("A one-to-many relation needs a list property: " + type.Name + "." + x.p.Name);
                     return new Relation { Property = x.p, Attribute = x.a, IsList = isList, ChildType = isList ? x.p.PropertyType.GetGenericArguments()[0] : x.p.PropertyType };
                 });
 

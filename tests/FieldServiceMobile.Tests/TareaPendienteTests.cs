@@ -51,6 +51,37 @@ namespace FieldServiceMobile.Tests
         static TareaPendiente Card(TareaPendienteViewModel vm, string id) => vm.Items.Single(t => t.Id == id);
 
         [Fact]
+        public void AStoredTicketKeepsItsLocalTimesAndASavedOneIsUpdated()
+        {
+            AppHost.Start();
+            var zona = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "America/Bogota");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                var data = new DataService();
+                data.DropTable<TareaPendiente>();
+                var inicio = new DateTime(2026, 1, 10, 8, 0, 0, DateTimeKind.Local);
+                data.Insert(new TareaPendiente { Id = "tk-hora", startConvert = inicio, endConvert = inicio.AddHours(4) });
+                var stored = data.FindWithChildren<TareaPendiente>("tk-hora", false);
+                Assert.Equal(new DateTime(2026, 1, 10, 13, 0, 0), stored.start);
+                Assert.Equal(inicio, stored.startConvert);
+                Assert.Equal(inicio.AddHours(4), stored.endConvert);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zona);
+                TimeZoneInfo.ClearCachedData();
+            }
+
+            var datos = new DataService();
+            datos.InsertOrUpdate(new TicketSolucionModel { Id = "tk-guardada", DescripcionSolucion = "Primera" });
+            datos.InsertOrUpdate(new TicketSolucionModel { Id = "tk-guardada", DescripcionSolucion = "Segunda" });
+            Assert.Equal("Segunda", datos.Get<TicketSolucionModel>(false).Single(s => s.Id == "tk-guardada").DescripcionSolucion);
+            Assert.ThrowsAny<Exception>(() => datos.InsertOrUpdate<UsuarioTicketModel>(null));
+        }
+
+        [Fact]
         public void TechnicianSeesOpenAndUpcomingTicketsAndOneWithNoneTheEmptyPanel()
         {
             FreshStart();

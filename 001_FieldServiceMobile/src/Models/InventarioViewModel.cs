@@ -12,7 +12,7 @@ namespace FieldServiceMobile.Models
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }
         public int Cantidad { get; set; }
-        [OneToMany(CascadeOperations = CascadeOperation.CascadeDelete)]
+        [OneToOne(CascadeOperations = CascadeOperation.CascadeDelete)]
         public RepuestoTransaccionViewModel Repuesto { get; set; }
         public bool BuenEstado { get; set; }
 

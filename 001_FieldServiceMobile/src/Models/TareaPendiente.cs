@@ -19,16 +19,16 @@ namespace FieldServiceMobile.Models
         public DateTime startConvert
         {
             // ToLocalTime treats an Unspecified Kind as UTC and leaves Local values unchanged,
-            // e.g. 14:00 UTC reads as 09:00 at UTC-5.
+            // e.g. 14:00 UTC reads as 09:00 at UTC-5; a local time set here is stored as UTC.
             get { return start.ToLocalTime(); }
-            set { start = value; }
+            set { start = value.ToUniversalTime(); }
         }
 
         public DateTime end { get; set; } // This is stored in UTC 
         public DateTime endConvert
         {
             get { return end.ToLocalTime(); }
-            set { end = value; }
+            set { end = value.ToUniversalTime(); }
         }
         public DateTime? FechaCreacion { get; set; }
         public DateTime? FechaInicio { get; set; }

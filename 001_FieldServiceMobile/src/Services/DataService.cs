@@ -79,9 +79,8 @@ namespace FieldServiceMobile.Services
             }
         }
         /// <summary>
-        /// Looks up the existing row by the model's hash code rather than by a key property. Any
-        /// exception is swallowed and the model is returned unchanged, so a caller cannot tell a
-        /// failed write from a successful one.
+        /// Looks up the existing row by the model's primary key: a stored row is updated, a new one
+        /// inserted. A failed write throws to the caller.
         /// </summary>
         public T InsertOrUpdate<T>(T model) where T : class
         {
@@ -89,9 +88,8 @@ namespace FieldServiceMobile.Services
             {
                 using (var dataAccess = new DataAccess())
                 {
-                    // The lookup is keyed on GetHashCode(), so an update only happens when the
-                    // stored primary key equals that hash value.
-                    var oldmodel = dataAccess.Find<T>(model.GetHashCode(), false);
+                    var key = typeof(T).GetProperties().First(p => p.IsDefined(typeof(SQLite.Net.Attributes.PrimaryKeyAttribute), true)).GetValue(model);
+                    var oldmodel = dataAccess.FindWithChildren<T>(key, false);
                     if (oldmodel != null)
                     {
                         dataAccess.Update(model);
@@ -106,7 +104,7 @@ namespace FieldServiceMobile.Services
             catch (Exception ex)
             {
                 ex.ToString();
-                return model;
+                throw;
             }
         }
         /// <summary>
@@ -121,8 +119,7 @@ namespace FieldServiceMobile.Services
         }
         /// <summary>
         /// Each item is written through InsertOrUpdate, which opens its own DataAccess. The outer
-        /// instance is never used for the writes, and a failing item does not stop the rest of the
-        /// list.
+        /// instance is never used for the writes, and a failing item stops the rest of the list.
         /// </summary>
         public void Save<T>(List<T> list) where T : class
         {

@@ -193,14 +193,17 @@ namespace FieldServiceMobile.ViewModels
                     TareaPendiente tareaPendient = dataService.UpdateWithChildren(TareaPendienteTec);
 
                     // Keyed by the task's Id, with PendingSyncApi set so the ticket is picked up
-                    // for later upload.
+                    // for later upload; a solution already stored for the task is kept.
                     TicketSolucionModel Solucion = new TicketSolucionModel
                     {
                         Id = TareaPendienteTec.Id,
                         PendingSyncApi = true,
                     };
 
-                    dataService.InsertOrUpdate(Solucion);
+                    if (tareaPendient != null && dataService.FindWithChildren<TicketSolucionModel>(Solucion.Id, false) == null)
+                    {
+                        dataService.InsertOrUpdate(Solucion);
+                    }
 
                     if (tareaPendient != null)
                     {
