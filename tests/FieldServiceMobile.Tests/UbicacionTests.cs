@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using Android.Runtime;
+using FieldServiceMobile.Helpers;
 using FieldServiceMobile.Models;
 using FieldServiceMobile.Services;
 using Xunit;
@@ -30,6 +31,7 @@ namespace FieldServiceMobile.Tests
             Environment.SetEnvironmentVariable("FIELDSERVICE_POSITION", "4.6097,-74.0817");
             TareaPendienteTests.FreshStart();
             new DataService().DropTable<UsuarioUbicacionModel>();
+            new DataService().DropTable<LocationModel>();
             LoginTests.LogInOnline(LoginTests.Tecnico, LoginTests.TecnicoPassword, "1001");
             Assert.True(AppHost.WaitFor(() => Recibidas(Constants.InicioGPS) == 1, TimeSpan.FromSeconds(10)), AppHost.Output);
         }
@@ -63,6 +65,36 @@ namespace FieldServiceMobile.Tests
             var ultima = AppHost.Api.Ubicaciones.Last();
             Assert.Equal(new[] { -74.0817, 4.6097 }, ultima["Location"]["Coordinates"].AsArray().Select(c => (double)c));
             Assert.Equal("tecnico@andinos.com", (string)ultima["Usuario"]["Email"]);
+        }
+
+        [Fact]
+        public void PositionsWithoutConnectionWaitAndASendTakesTenKeepingTheRest()
+        {
+            LogIn();
+            AppHost.Offline();
+            try
+            {
+                var vm = LoginTests.OpenLogin();
+                LoginTests.TypeEmail(vm, LoginTests.Tecnico);
+                LoginTests.LogIn(vm, LoginTests.TecnicoPassword, "1001");
+                Assert.True(AppHost.WaitFor(() => Guardadas(Constants.InicioGPS) == 1, TimeSpan.FromSeconds(10)), AppHost.Output);
+                for (int i = 0; i < 10; i++)
+                {
+                    var ubicacion = new ObtenerUbicacion();
+                    ubicacion.GuardarUbicacionDB(ubicacion.GetUbicacion(Constants.EnviandoGPS).Result).Wait();
+                }
+            }
+            finally
+            {
+                AppHost.Online();
+            }
+            var enLinea = new ObtenerUbicacion();
+            enLinea.GuardarUbicacionDB(enLinea.GetUbicacion(Constants.EnviandoGPS).Result).Wait();
+            // Ten of the twelve stored go, the stored start position first; two stay with their location.
+            Assert.Equal(2, Recibidas(Constants.InicioGPS));
+            Assert.Equal(9, Recibidas(Constants.EnviandoGPS));
+            Assert.Equal(2, new DataService().Get<UsuarioUbicacionModel>(true).Count(u => u.EstadoGPS == Constants.EnviandoGPS && u.Location != null));
+            Assert.Equal(0, Guardadas(Constants.InicioGPS));
         }
 
         [Fact]

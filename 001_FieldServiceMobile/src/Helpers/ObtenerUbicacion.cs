@@ -136,7 +136,7 @@ namespace FieldServiceMobile.Helpers
 
         /// <summary>
         /// Stores the position, then sends stored positions once four or more exist; failures are
-        /// swallowed and rows stay for a later call.
+        /// swallowed and rows stay for a later call, and so do the positions not sent.
         /// </summary>
         public async Task GuardarUbicacionDB(UsuarioUbicacionModel modelUbicacion)
         {
@@ -189,16 +189,19 @@ namespace FieldServiceMobile.Helpers
                         var response = await apiService.PostListado<UsuarioUbicacionModel>(Constants.UrlFieldService, "/api/v1/UsuarioUbicacion/SincronizarUbicacion/", "Bearer", App.Token, lstFinalSincronizar);
                         if (response.IsSuccess)
                         {
-                            // Tables are dropped only when the result parses to exactly this
+                            // Rows are deleted only when the result parses to exactly this
                             // message; any other reply keeps the rows.
                             string date = JsonConvert.DeserializeObject<string>(response.Result.ToString());
                             if (date.Equals("Sincronización Completa.!!"))
                             {
-                                // Dropping removes every stored position, user and location row;
-                                // DataAccess recreates the tables when next constructed.
-                                dataService.DropTable<UsuarioUbicacionModel>();
-                                dataService.DropTable<UsuarioTicketModel>();
-                                dataService.DropTable<LocationModel>();
+                                // Only the positions sent are deleted, with their user and location
+                                // rows; the rest wait for the next call.
+                                foreach (var enviada in lstUbicacion.Where(u => lstFinalSincronizar.Any(m => m.IdUbicacion == u.IdUbicacion)))
+                                {
+                                    dataService.DeleteRecursive(enviada.Usuario, false);
+                                    dataService.DeleteRecursive(enviada.Location, false);
+                                    dataService.DeleteRecursive(enviada, false);
+                                }
                             }
                         }
                     }

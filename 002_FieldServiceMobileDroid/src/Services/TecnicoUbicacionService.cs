@@ -54,7 +54,7 @@ namespace FieldServiceMobile.Droid.Services
                     var newUbicacion = await ubicacion.GetUbicacion(estado, null);
 
                     // Any state other than InicioGPS, including a null extra, is saved to the
-                    // local database and not sent.
+                    // local database and not sent; so is InicioGPS without a connection.
                     if (estado != Constants.InicioGPS)
                     {
                         ubicacion.GuardarUbicacionDB(newUbicacion).Wait();
@@ -88,11 +88,14 @@ namespace FieldServiceMobile.Droid.Services
 
                         newDataUsuarioUbicacion.Add(OfflineDataUsuarioUbicacion);
 
-                        // When offline, the InicioGPS location is dropped. It is neither posted
-                        // nor saved.
+                        // When offline, the InicioGPS location is saved for a later send.
                         if (connection.IsSuccess)
                         {
                             await apiService.PostListado(Constants.UrlFieldService, "/api/v1/UsuarioUbicacion/SincronizarUbicacion/", "Bearer", App.Token, newDataUsuarioUbicacion);
+                        }
+                        else
+                        {
+                            await ubicacion.GuardarUbicacionDB(newUbicacion);
                         }
                     }
                 }
