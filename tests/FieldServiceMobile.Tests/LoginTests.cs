@@ -76,6 +76,7 @@ namespace FieldServiceMobile.Tests
             Assert.True(AppHost.WaitFor(() => AppHost.CurrentPage is MenuMasterPage, TimeSpan.FromSeconds(20)), AppHost.Output);
             var user = new DataService().Get<LoginCompanyUserModel>(true).Single();
             Assert.Equal(Tecnico, user.Email);
+            Assert.NotEqual(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(TecnicoPassword)), user.Password);
             Assert.True(user.EstadoSesion);
             Assert.Equal("emp-1002", user.EmpresaIDField);
             Assert.Equal("1002", user.EmpresaUser.CompanyID);
@@ -99,6 +100,7 @@ namespace FieldServiceMobile.Tests
             LogIn(vm, "wrong", "1001");
             Assert.True(AppHost.WaitForOutput(mark, "[alert] Error: Usuario o contraseña incorrectos"), AppHost.Output);
             Assert.IsType<LoginPage>(AppHost.CurrentPage);
+            Assert.True(AppHost.WaitFor(() => !vm.IsBusy, TimeSpan.FromSeconds(5)));
 
             mark = AppHost.Output.Length;
             AppHost.OnMain(() => vm.UserName = "nadie@andinos.com");

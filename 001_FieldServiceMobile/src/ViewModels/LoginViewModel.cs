@@ -378,7 +378,7 @@ namespace FieldServiceMobile.ViewModels
                                 if (!String.IsNullOrEmpty(loginSSO.AccessToken
                                    ) && !String.IsNullOrEmpty(loginSSO.AccessTokenSSOApi))
                                 {
-                                    var codepw = EncryptionandDecryption.Base64Encode(UserPassword);
+                                    var codepw = EncryptionandDecryption.HashPassword(UserPassword);
                                     dataService.DropTable<LoginCompanyUserModel>();
                                     dataService.DropTable<GetRoleModel>();
                                     dataService.DropTable<CompanyModel>();
@@ -494,13 +494,16 @@ namespace FieldServiceMobile.ViewModels
                 IsBusy = false;
                 await dialogService.ShowAlertAsync("Ha ocurrido un error", "Error", "Ok");
             }
+            finally
+            {
+                IsBusy = false;
+            }
         }
         private async void GetDataLocalDB()
         {
             List<LoginCompanyUserModel> dataDB = dataService.Get<LoginCompanyUserModel>(true).Where(x => x.Email == UserName).ToList();
-            var password = EncryptionandDecryption.Base64Decode(dataDB.FirstOrDefault().Password);
             List<PrioridadModel> prioridad = dataService.Get<PrioridadModel>(false);
-            if (password == UserPassword && dataDB.Count > 0)
+            if (dataDB.Count > 0 && EncryptionandDecryption.VerifyPassword(UserPassword, dataDB.First().Password))
             {
                 App.EmailUser = dataDB.FirstOrDefault().Email;
                 App.CompanyID = dataDB.FirstOrDefault().CompanyID.ToString();
@@ -615,7 +618,7 @@ namespace FieldServiceMobile.ViewModels
         {
             try
             {
-                await Task.Factory.StartNew(async () =>
+                await Task.Run(async () =>
                 {
                     var response = await apiService.GetList<PrioridadModel>(Constants.UrlFieldService, "/api/v1/Prioridad", "Bearer", App.Token);
                     if (response.IsSuccess)
@@ -647,11 +650,11 @@ namespace FieldServiceMobile.ViewModels
         {
             try
             {
-                await Task.Factory.StartNew(async () =>
+                await Task.Run(async () =>
                 {
                     var listTicketDescription = new EmpresaModel(); string valor;
                     var listaRoles = new List<GetRoleModel>();
-                    var codepw = EncryptionandDecryption.Base64Encode(UserPassword);
+                    var codepw = EncryptionandDecryption.HashPassword(UserPassword);
                     var responseEmpresa = await apiService.Get<EmpresaModel>(Constants.UrlFieldService, "/api/v1/Empresa/GetByIdSSO/" + App.CompanyID, "Bearer", App.Token);
                     if (responseEmpresa.IsSuccess)
                     {
@@ -711,12 +714,16 @@ namespace FieldServiceMobile.ViewModels
             return null;
         }
 
+        static bool timerRegistrosPendientes;
         private async Task RegistrosPendientes()
         {
             try
             {
                 await LoadTareasDBPendintes();
                 App.CantidadRegistrosPendientesSincronizar = await LoadTareasDBPendintesAsinc();
+                // One refresh timer serves every later login: it reads the signed-in user each time.
+                if (timerRegistrosPendientes) return;
+                timerRegistrosPendientes = true;
                 Device.StartTimer(TimeSpan.FromMinutes(2), () =>
                     {
                         Device.BeginInvokeOnMainThread(async () =>
@@ -811,7 +818,7 @@ namespace FieldServiceMobile.ViewModels
                     await dialogService.ShowAlertAsync("Digite el campo Email", "Alerta", "Ok");
                     return;
                 }
-                Device.BeginInvokeOnMainThread(async () =>
+                await Device.InvokeOnMainThreadAsync(async () =>
                 {
                     using (var dialog = UserDialogs.Instance.Loading("Validando Usuario"))
                     {
