@@ -11,8 +11,8 @@ using Xamarin.Forms;
 namespace FieldServiceMobile.ViewModels
 {
     /// <summary>
-    /// View model for the survey of a closed ticket. With a ticket it loads that ticket's survey
-    /// before the constructor returns; without one it shows only the "no task" panel.
+    /// View model for the survey of a closed ticket. With a ticket it starts loading that ticket's
+    /// survey; without one it shows only the "no task" panel.
     /// </summary>
     public class DetalleEncuestaViewModel : INotifyPropertyChanged
     {
@@ -162,9 +162,8 @@ namespace FieldServiceMobile.ViewModels
 
         #region Constructores
         /// <summary>
-        /// IsVisibleDetalle and the detail fields raise no change events, so they must hold their
-        /// values before the page binds. The load runs to completion inside the constructor for
-        /// that reason.
+        /// IsVisibleDetalle and the detail fields raise no change events of their own; the load,
+        /// which runs after the constructor returns, announces them all once they hold the survey.
         /// </summary>
         public DetalleEncuestaViewModel(TicketTecnicosModel ticket)
         {
@@ -184,7 +183,7 @@ namespace FieldServiceMobile.ViewModels
                 IsVisibleNotTask = false;
                 IsVisibleDetalle = true;
                 ModelTecnico = ticket;
-                Task.Run(async () => await LoadEncuestaAPI(ModelTecnico.Id)).Wait();
+                LoadEncuestaAPI(ModelTecnico.Id);
             }
             else
             {
@@ -283,7 +282,7 @@ namespace FieldServiceMobile.ViewModels
                 encuesta);
 
                 // The ticket goes back to pending only after the survey PUT succeeds. When the PUT
-                // fails, no alert is shown and the page stays open.
+                // fails, its message is shown and the page stays open.
                 if (response.IsSuccess)
                 {
                     var json = JsonConvert.SerializeObject(response.Result);
@@ -293,18 +292,27 @@ namespace FieldServiceMobile.ViewModels
                         Estado = Constants.Pendiente,
                     };
 
-                    // The success alert and navigation follow whatever this call returns.
+                    // The success alert and navigation follow only a state change that succeeded.
                     var responseCambioEstado = await apiService.Put<CambiarEstadoModel>(
                         Constants.UrlFieldService,
                         "/api/v1/Ticket/CambiarEstado/" + ModelTecnico.Id,
                         "Bearer",
                         App.Token,
                         estadoTicket);
+                    if (!responseCambioEstado.IsSuccess)
+                    {
+                        await dialogService.ShowAlertAsync(responseCambioEstado.Message, "Error", "Ok");
+                        return;
+                    }
 
                     var json2 = JsonConvert.SerializeObject(response.Result);
 
                     await dialogService.ShowSuccessAlert("Encuesta Guardada");
                     await navigationService.PreviousPage();
+                }
+                else
+                {
+                    await dialogService.ShowAlertAsync(response.Message, "Error", "Ok");
                 }
             }
             catch (OperationCanceledException)
@@ -350,6 +358,7 @@ namespace FieldServiceMobile.ViewModels
                         IdPrioridad = encuesta.Ticket.IdPrioridad;
                         ActivoLicencia = encuesta.Ticket.ActivoLicencia;
                         DescripcionSolucion = encuesta.Ticket.DescripcionSolucion;
+                        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
                     }
                     else
                     {

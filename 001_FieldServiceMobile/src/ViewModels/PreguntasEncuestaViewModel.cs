@@ -363,11 +363,12 @@ namespace FieldServiceMobile.ViewModels
                         Id = ListaEncuesta[i].Id,
                         Respuesta = result.Value,
                         PreguntaDescripcion = ListaEncuesta[i].PreguntaDescripcion,
+                        NoDescripcion = this.DescripcionPorque,
                         IsVisiblePorque = this.IsToggled,
                     };
 
                     // The slot is replaced with a new model rather than edited in place. Only Id,
-                    // the rating, the text and the current toggle are kept.
+                    // the rating, the text, the reason and the current toggle are kept.
                     ListaEncuesta[i] = PreguntaEncuesta;
                     eval.Clear();
 
@@ -441,8 +442,8 @@ namespace FieldServiceMobile.ViewModels
                    App.Token,
                    EncuestaResponder);
 
-                // When the survey PUT fails without throwing, nothing is shown and the page stays
-                // put, so the user can press Finish again.
+                // When the survey PUT fails without throwing, its message is shown and the page
+                // stays put, so the user can press Finish again.
                 if (response.IsSuccess)
                 {
                     var UpdTicket = new CambiarEstadoModel
@@ -450,14 +451,19 @@ namespace FieldServiceMobile.ViewModels
                         Estado = Constants.Resuelto
                     };
 
-                    // This runs only after the survey PUT succeeds. Its response is not checked,
-                    // so the success alert and navigation happen whatever this call returns.
+                    // This runs only after the survey PUT succeeds; the success alert and
+                    // navigation follow only a state change that succeeded.
                     var responseTick = await this.apiService.Put(
                        Constants.UrlFieldService,
                        "/api/v1/Ticket/CambiarEstado/" + ModelTecnico.Id,
                        "Bearer",
                        App.Token,
                        UpdTicket);
+                    if (!responseTick.IsSuccess)
+                    {
+                        await this.dialogService.ShowAlertAsync(responseTick.Message, "Error", "Ok");
+                        return;
+                    }
 
                     var result = JsonConvert.SerializeObject(response.Result);
                     this.dialogService.ShowSuccessAlert("Encuesta Enviada");
@@ -466,6 +472,10 @@ namespace FieldServiceMobile.ViewModels
 
 
                     this.navigationService.NavigateOnPage("TareasPendientesByCliente");
+                }
+                else
+                {
+                    await this.dialogService.ShowAlertAsync(response.Message, "Error", "Ok");
                 }
 
             }
