@@ -97,9 +97,8 @@ namespace FieldServiceMobile.Behaviors
         {
             // The email comes from App.EmailUserValidator, not from the entry's text.
             Email = App.EmailUserValidator;
-            // Blocks the calling thread until the request ends; running it on the thread pool
-            // keeps its continuations off the UI context, which a direct Wait could block.
-            Task.Run(async () => { await loadEm(); }).Wait();
+            // The request runs on the thread pool; the calling thread does not wait for it.
+            Task.Run(async () => { await loadEm(); });
         }
 
         private async Task loadEm()

@@ -174,8 +174,8 @@ namespace FieldServiceMobile.ViewModels
             dialogService = new DialogService();
             navigationService = new NavigationService();
 
-            // Blocks until the first load completes so the list is filled when the page binds.
-            Task.Run(async () => { await GetActivos(); }).Wait();
+            // The first load fills the bound list when its request answers.
+            GetActivos();
         }
 
         #endregion
@@ -232,6 +232,7 @@ namespace FieldServiceMobile.ViewModels
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 await this.dialogService.ShowAlertAsync("Ha ocurrido un error", "Error", "Ok");
             }
         }

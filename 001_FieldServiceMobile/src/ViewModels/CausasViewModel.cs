@@ -172,9 +172,9 @@ namespace FieldServiceMobile.ViewModels
             dialogService = new DialogService();
             navigationService = new NavigationService();
 
-            // Blocks until the catalog is read. GetCatalogo awaits nothing on success, so this
-            // returns right away.
-            Task.Run(async () => { await GetCatalogo(); }).Wait();
+            // GetCatalogo awaits nothing on success, so the catalog is read before this returns;
+            // an error alert is awaited without holding the constructor.
+            GetCatalogo();
         }
 
         #endregion
@@ -200,6 +200,7 @@ namespace FieldServiceMobile.ViewModels
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 await this.dialogService.ShowAlertAsync("Ha ocurrido un error", "Error", "Ok");
             }
         }

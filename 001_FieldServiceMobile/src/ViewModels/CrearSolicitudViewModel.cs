@@ -311,10 +311,9 @@ namespace FieldServiceMobile.ViewModels
                         TipoSolicitud = message;
                     });
                 });
-                // Runs the load on a thread-pool thread and blocks until it finishes, so
-                // ClassificationTask, Prioridad, App.EmpresaID and both SAP codes are set before
-                // the constructor returns.
-                Task.Run(async () => { await LoadTaskClassification(); }).Wait();
+                // ClassificationTask, Prioridad, App.EmpresaID and both SAP codes are set when the
+                // load's request answers; the bound lists announce themselves.
+                LoadTaskClassification();
             }
             catch (OperationCanceledException)
             {
@@ -424,7 +423,7 @@ namespace FieldServiceMobile.ViewModels
 
                     prioridad = App.ListaPrioridad.OrderBy(x => x.Descripcion).ToList();
 
-                    Prioridad = new ObservableCollection<PrioridadModel>(App.ListaPrioridad);
+                    Prioridad = new ObservableCollection<PrioridadModel>(prioridad);
                 }
             }
             catch (OperationCanceledException)

@@ -160,8 +160,9 @@ namespace FieldServiceMobile.ViewModels
                 // they were.
                 if (MessageTecnico != null)
                 {
-                    // Blocks the handler until all fields are assigned.
-                    Task.Run(async () => await LoadDetailClient()).Wait();
+                    // LoadDetailClient awaits nothing, so all fields are assigned on this thread
+                    // before the handler returns.
+                    LoadDetailClient();
                 }
             }, null);
         }

@@ -61,6 +61,7 @@ namespace FieldServiceMobile.ViewModels
             }
             catch (Exception)
             {
+                await new DialogService().ShowAlertAsync("Ha ocurrido un error", "Error", "Ok");
             }
         }
     }

@@ -81,7 +81,7 @@ namespace FieldServiceMobile.Views
                         var data = JsonConvert.SerializeObject(response.Result);
                     
                         ListCompany = JsonConvert.DeserializeObject<List<CompanyModel>>(data);
-                        PickerCompany.SetBinding(Picker.ItemsSourceProperty, "ListCompany");
+                        PickerCompany.ItemsSource = ListCompany;
                         return;
                     }
                     else
@@ -97,8 +97,8 @@ namespace FieldServiceMobile.Views
 
                         ListCompany = empresa;
                     }
-                    // Only the offline branch reaches this line, because the online branch returns
-                    // first.
+                    // Only the offline branch reaches this line, because the online branch sets the
+                    // picker and returns first.
                     PickerCompany.ItemsSource = ListCompany;                    
                 }
             }

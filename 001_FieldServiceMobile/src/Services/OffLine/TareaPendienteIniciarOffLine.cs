@@ -27,7 +27,7 @@ namespace FieldServiceMobile.Services.OffLine
 
             try
             {
-                // The token is not passed here, so cancellation cannot stop this work.
+                // A cancelled token stops the work before it starts and between uploads.
                 await Task.Run(async () =>
                 {
                     var response = await apiService.CheckConnection();
@@ -41,6 +41,7 @@ namespace FieldServiceMobile.Services.OffLine
 
                         foreach (var item in tareasPendientes)
                         {
+                            token.ThrowIfCancellationRequested();
                             // The request body carries only the state. The task id is sent in the
                             // URL.
                             var tareaPendiente = new TareaPendiente
@@ -81,7 +82,7 @@ namespace FieldServiceMobile.Services.OffLine
 
                     }
 
-                });
+                }, token);
 
 
             }
