@@ -95,8 +95,8 @@ namespace FieldServiceMobile.Droid
                     var chekConnection = await apiService.CheckConnection();
                     LatestVersionImplementation lastVersionPlayStore = new LatestVersionImplementation();
 
-                    int convertVersionInstall = 0;
-                    int convertVersionPlayStore = 0;
+                    Version convertVersionInstall = new Version(0, 0);
+                    Version convertVersionPlayStore = new Version(0, 0);
 
                     if (chekConnection.IsSuccess && lastVersionPlayStore != null)
                     {
@@ -104,20 +104,19 @@ namespace FieldServiceMobile.Droid
 
                         if (lastVersionPlayStore.InstalledVersionNumber != null && lastVersionPlayStore.InstalledVersionNumber != "")
                         {
-                            // Dots are stripped before parsing, so "1.2.3" becomes 123. Versions
-                            // are compared as plain integers, and an empty or null string leaves
-                            // the value at 0.
-                            convertVersionInstall = Convert.ToInt32(lastVersionPlayStore.InstalledVersionNumber.Replace(".", ""));
+                            // Compared part by part, so "2.0" is newer than "1.9.9"; an empty or
+                            // null string leaves the value at 0.0.
+                            convertVersionInstall = new Version(lastVersionPlayStore.InstalledVersionNumber);
                         }
                         if (lastVersion != null && lastVersion != "")
                         {
                             // Parsed the same way as the installed version, so both sides compare
-                            // on equal terms, for example 124 against 123.
-                            convertVersionPlayStore = Convert.ToInt32(lastVersion.Replace(".", ""));
+                            // on equal terms, for example 1.2.4 against 1.2.3.
+                            convertVersionPlayStore = new Version(lastVersion);
                         }
 
                         // The prompt appears only when the store version is strictly greater.
-                        // Equal versions and a store lookup that came back empty (0) show nothing.
+                        // Equal versions and a store lookup that came back empty (0.0) show nothing.
                         if (convertVersionPlayStore > convertVersionInstall)
                         {
                             AlertDialog.Builder alert = new AlertDialog.Builder(this);
@@ -357,6 +356,7 @@ namespace FieldServiceMobile.Droid
                 settingsBuilder.SetAlwaysShow(false);
 
                 var result = await LocationServices.SettingsApi.CheckLocationSettingsAsync(apiClient, settingsBuilder.Build());
+                apiClient.Disconnect();
 
                 // Only ResolutionRequired starts the system dialog for turning on location.
                 // Success and other status codes end the check without any prompt.

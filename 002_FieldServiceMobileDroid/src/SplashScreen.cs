@@ -48,8 +48,8 @@ namespace FieldServiceMobile.Droid
         protected override void OnResume()
         {
             base.OnResume();
-            // Runs on every resume, so returning to this screen schedules another MainActivity
-            // start.
+            // Runs on every resume; the splash finishes once MainActivity starts, so back from
+            // there leaves the app instead of returning here.
             Task startupWork = new Task(() => { SimulateStartup(); });
             startupWork.Start();
         }
@@ -63,6 +63,7 @@ namespace FieldServiceMobile.Droid
             this.StartActivity(new Android.Content.Intent(Android.App.Application.Context, typeof(MainActivity)));
             // Passing 0 and 0 turns off the transition animation into MainActivity.
             OverridePendingTransition(0, 0);
+            Finish();
         }
 
     }

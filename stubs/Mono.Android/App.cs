@@ -157,6 +157,9 @@ namespace Android.App
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
 
+        /// <summary>Closes the activity; the stand-in keeps no back stack, so there is nothing more to remove.</summary>
+        public void Finish() { }
+
         public void RunOnUiThread(Action action) => Looper.MainLooper.Post(action);
     }
 

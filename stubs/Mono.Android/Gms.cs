@@ -11,6 +11,7 @@ namespace Android.Gms.Common.Apis
     public class GoogleApiClient
     {
         public void Connect() { }
+        public void Disconnect() { }
 
         public class Builder
         {
