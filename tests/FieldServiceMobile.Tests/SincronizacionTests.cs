@@ -47,8 +47,8 @@ namespace FieldServiceMobile.Tests
             }
         }
 
-        static TareasPendientesSyncViemModel OpenPending() =>
-            SolicitudesTests.Open<TareasPendientesSyncViemModel>("TareaPendienteSync", v => v.Items != null);
+        static TareasPendientesSyncViewModel OpenPending() =>
+            SolicitudesTests.Open<TareasPendientesSyncViewModel>("TareaPendienteSync", v => v.Items != null);
 
         [Fact]
         public void SendingAWaitingTicketUploadsItAndAFailedUploadKeepsIt()

@@ -14,7 +14,7 @@ namespace FieldServiceMobile.Views
             InitializeComponent();
 
             // Each card's send button reaches SendTaskCommand through this page's BindingContext.
-            BindingContext = new TareasPendientesSyncViemModel();
+            BindingContext = new TareasPendientesSyncViewModel();
 
         }
     }

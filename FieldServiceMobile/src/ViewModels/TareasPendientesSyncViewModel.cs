@@ -12,10 +12,10 @@ namespace FieldServiceMobile.ViewModels
     /// its waiting work (Services/OffLine) when there is a connection; the uploads' success
     /// messages, which MainActivity handles, take it off the list.
     /// </summary>
-    public class TareasPendientesSyncViemModel : TareaPendienteViewModel
+    public class TareasPendientesSyncViewModel : TareaPendienteViewModel
     {
         #region Constructor
-        public TareasPendientesSyncViemModel() : base(false)
+        public TareasPendientesSyncViewModel() : base(false)
         {
         }
         #endregion
