@@ -187,9 +187,9 @@ namespace FieldServiceMobile.Droid
                     // handler is still awaiting the connection check.
                     this.timerGPS.Stop();
 
-                    var validate_apollo = await apiService.CheckConnection();
+                    var conexion = await apiService.CheckConnection();
 
-                    if (validate_apollo.IsSuccess)
+                    if (conexion.IsSuccess)
                     {
 
 
@@ -198,19 +198,17 @@ namespace FieldServiceMobile.Droid
 
                         var userstate = new ValidateDataDBViewModel();
 
-                        var task = userstate.EstadoSesionUsuario();
-
                         // Waits synchronously for the session state. Tracking is driven only while
                         // a session is open.
-                        bool isActivateCloseSession = task.Result;
+                        bool sesionActiva = userstate.EstadoSesionUsuario().Result;
 
                         // With a session open and GPS off, the user is asked to enable location.
                         // With GPS on, the tracking service is started in the sending state.
-                        if (locator.IsGeolocationEnabled == false && Convert.ToBoolean(isActivateCloseSession) == true)
+                        if (locator.IsGeolocationEnabled == false && sesionActiva)
                         {
                             ActivateGPSAnswerAsync();
                         }
-                        else if (locator.IsGeolocationEnabled == true && Convert.ToBoolean(isActivateCloseSession) == true)
+                        else if (locator.IsGeolocationEnabled == true && sesionActiva)
                         {
                             var intent1 = new Intent(this, typeof(TecnicoUbicacionService));
                             intent1.PutExtra("EstadoGps", Constants.EnviandoGPS);
@@ -286,13 +284,11 @@ namespace FieldServiceMobile.Droid
 
                     var userstate = new ValidateDataDBViewModel();
 
-                    var task = userstate.EstadoSesionUsuario();
-
-                    bool isActivateCloseSession = task.Result;
+                    bool sesionActiva = userstate.EstadoSesionUsuario().Result;
 
                     // The session state is checked again when the message arrives, because the
                     // session may have closed since the subscription was made.
-                    if (Convert.ToBoolean(isActivateCloseSession))
+                    if (sesionActiva)
                     {
 
                         Device.BeginInvokeOnMainThread(() =>

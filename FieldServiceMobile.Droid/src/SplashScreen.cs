@@ -37,12 +37,12 @@ namespace FieldServiceMobile.Droid
             imageView = FindViewById<ImageView>(Resource.Id.imageView1);
 
             //Simular transicion de la imagen, efecto bandeo
-            Animation a = new ScaleAnimation(1f, 1f, 0f, 1f, 0f, 1f);
-            a.FillAfter = true;              //Dejar que su estado final el cuadro de animaciones
-            a.Duration = 2000;               //Times = milisegundos
+            Animation animation = new ScaleAnimation(1f, 1f, 0f, 1f, 0f, 1f);
+            animation.FillAfter = true;              //Dejar que su estado final el cuadro de animaciones
+            animation.Duration = 2000;               //Times = milisegundos
             // The scale runs on Y from 0 to 1, pivoting at the top edge, so the panel grows
             // downward over 2000 ms. FillAfter keeps it at full size after the animation ends.
-            LinearId.Animation = a;
+            LinearId.Animation = animation;
         }
 
         protected override void OnResume()

@@ -45,6 +45,6 @@ namespace FieldServiceMobile
         public static string EnviandoGPS = "Enviando GPS";
         public static string FinGPS = "Fin Ubicacion GPS desactivado";
         public static string FinSesionGPS = "Fin Ubicacion Sesion";
-        public static int DesiredValue = 50;
+        public static int DesiredAccuracy = 50;
     }
 }

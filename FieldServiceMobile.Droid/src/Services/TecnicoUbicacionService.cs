@@ -70,7 +70,7 @@ namespace FieldServiceMobile.Droid.Services
                         newCoordinates.Add(newUbicacion.Location.Longitud);
                         newCoordinates.Add(newUbicacion.Location.Latitud);
 
-                        UsuarioUbicacionModel OfflineDataUsuarioUbicacion = new UsuarioUbicacionModel()
+                        UsuarioUbicacionModel dataUsuarioUbicacion = new UsuarioUbicacionModel()
                         {
                             IdUbicacion = newUbicacion.IdUbicacion,
                             EstadoGPS = newUbicacion.EstadoGPS,
@@ -86,7 +86,7 @@ namespace FieldServiceMobile.Droid.Services
                             }
                         };
 
-                        newDataUsuarioUbicacion.Add(OfflineDataUsuarioUbicacion);
+                        newDataUsuarioUbicacion.Add(dataUsuarioUbicacion);
 
                         // When offline, the InicioGPS location is saved for a later send.
                         if (connection.IsSuccess)

@@ -63,9 +63,9 @@ namespace FieldServiceMobile.Helpers
                 var locator = CrossGeolocator.Current;
                 string direccionRes = "";
                 string[] lstDireccion = new string[1];
-                locator.DesiredAccuracy = Constants.DesiredValue;
+                locator.DesiredAccuracy = Constants.DesiredAccuracy;
                 // Only an active session gets a position; otherwise the blank model is returned.
-                if (Convert.ToBoolean(validar.EstadoSesionUsuario().Result))
+                if (validar.EstadoSesionUsuario().Result)
                 {
                     if (locator.IsGeolocationEnabled) {
                         // Also requests heading; if the call throws, the catch blocks return the
@@ -88,9 +88,7 @@ namespace FieldServiceMobile.Helpers
                     };
                         dataService.Query<LoginCompanyUserModel>("UPDATE LoginCompanyUserModel SET EstadoSesion = ? WHERE Email = ?", parametrosLocal);
                     }
-                    double lat = Convert.ToDouble(position.Latitude);
-                    double lngt = Convert.ToDouble(position.Longitude);
-                    Xamarin.Forms.Maps.Position positionD = new Xamarin.Forms.Maps.Position(lat, lngt);
+                    Xamarin.Forms.Maps.Position positionD = new Xamarin.Forms.Maps.Position(position.Latitude, position.Longitude);
                     // Reverse geocoding can return no address; then Direccion stays an empty
                     // string.
                     lstDireccion = (await geoCoder.GetAddressesForPositionAsync(positionD)).ToArray();
@@ -110,8 +108,8 @@ namespace FieldServiceMobile.Helpers
                         Location = new LocationModel
                         {
                             Direccion = direccionRes,
-                            Longitud = Convert.ToDouble(position.Longitude),
-                            Latitud = Convert.ToDouble(position.Latitude),
+                            Longitud = position.Longitude,
+                            Latitud = position.Latitude,
                             Type = "Point"
                         },
                         Usuario = new UsuarioTicketModel()
@@ -191,8 +189,8 @@ namespace FieldServiceMobile.Helpers
                         {
                             // Rows are deleted only when the result parses to exactly this
                             // message; any other reply keeps the rows.
-                            string date = JsonConvert.DeserializeObject<string>(response.Result.ToString());
-                            if (date.Equals("Sincronización Completa.!!"))
+                            string mensaje = JsonConvert.DeserializeObject<string>(response.Result.ToString());
+                            if (mensaje.Equals("Sincronización Completa.!!"))
                             {
                                 // Only the positions sent are deleted, with their user and location
                                 // rows; the rest wait for the next call.

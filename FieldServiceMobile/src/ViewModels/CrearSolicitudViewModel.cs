@@ -370,9 +370,8 @@ namespace FieldServiceMobile.ViewModels
         public async Task<string> AsignarEnrrutador()
         {
             var enrrutador = "";
-            var apiToken = App.Token;
             //Obtenemos el usuario enrrutador
-            EnrrutadorZonaModel ew = new EnrrutadorZonaModel();
+            EnrrutadorZonaModel enrrutadorZona = new EnrrutadorZonaModel();
             // Needs ClasificacionSelect and SedeSelect.Zona set. CreateTask validates
             // classification and site before calling this.
             ClasificacionZonaModel datos = new ClasificacionZonaModel()
@@ -385,8 +384,8 @@ namespace FieldServiceMobile.ViewModels
             {
                 // Serializing Result and deserializing it again turns the untyped payload into an
                 // EnrrutadorZonaModel.
-                ew = JsonConvert.DeserializeObject<EnrrutadorZonaModel>(JsonConvert.SerializeObject(responsesirv.Result));
-                enrrutador = ew.Usuario.Id.ToString();
+                enrrutadorZona = JsonConvert.DeserializeObject<EnrrutadorZonaModel>(JsonConvert.SerializeObject(responsesirv.Result));
+                enrrutador = enrrutadorZona.Usuario.Id.ToString();
             }
 
             // When the lookup fails, an empty string is returned and the ticket is still posted
@@ -397,21 +396,18 @@ namespace FieldServiceMobile.ViewModels
         {
             try
             {
-                EmpresaModel ew = new EmpresaModel();
-                List<SedeModel> SedeList = new List<SedeModel>();
-                List<PrioridadModel> PrioridadList = new List<PrioridadModel>();
-                List<SedeModel> Ciudad = new List<SedeModel>();
+                EmpresaModel empresa = new EmpresaModel();
                 List<TicketClasificacionModel> clasificacion = new List<TicketClasificacionModel>();
                 Response responsesirv = await apiService.Get<EmpresaModel>(Constants.UrlFieldService, "/api/v1/Empresa/GetByIdSSO/" + App.CompanyID, "Bearer", App.Token);
                 if (responsesirv.IsSuccess)
                 {
-                    ew = JsonConvert.DeserializeObject<EmpresaModel>(JsonConvert.SerializeObject(responsesirv.Result));
+                    empresa = JsonConvert.DeserializeObject<EmpresaModel>(JsonConvert.SerializeObject(responsesirv.Result));
                     // Classifications are shown sorted by Descripcion. If the request fails,
                     // ClassificationTask, App.EmpresaID and the SAP codes are left unset.
-                    clasificacion = ew.TicketClasificacion.OrderBy(x => x.Descripcion).ToList();
-                    App.EmpresaID = ew.Id;
-                    AveriaCodigoSAP = ew.CodigoAveriaSap;
-                    SolicitudCodigoSAP = ew.CodigoSolicitudSap;
+                    clasificacion = empresa.TicketClasificacion.OrderBy(x => x.Descripcion).ToList();
+                    App.EmpresaID = empresa.Id;
+                    AveriaCodigoSAP = empresa.CodigoAveriaSap;
+                    SolicitudCodigoSAP = empresa.CodigoSolicitudSap;
                     ClassificationTask = new ObservableCollection<TicketClasificacionModel>(clasificacion);
                 }
 
@@ -419,9 +415,7 @@ namespace FieldServiceMobile.ViewModels
                 // Prioridad stays null.
                 if (App.ListaPrioridad.Count > 0)
                 {
-                    List<PrioridadModel> prioridad = new List<PrioridadModel>();
-
-                    prioridad = App.ListaPrioridad.OrderBy(x => x.Descripcion).ToList();
+                    List<PrioridadModel> prioridad = App.ListaPrioridad.OrderBy(x => x.Descripcion).ToList();
 
                     Prioridad = new ObservableCollection<PrioridadModel>(prioridad);
                 }
@@ -445,12 +439,12 @@ namespace FieldServiceMobile.ViewModels
                 {
                     // Looks the asset up by Id in ListActivosLicencia, so RefreshItemsActivos must
                     // have supplied the assets first. With no match, the catalogue is left empty.
-                    List<ActivoTicketProject> supervisor = ListActivosLicencia.Where(a => a.Id == ActivoLicenciaSelect.Id).ToList();
-                    if (supervisor.Count > 0)
+                    List<ActivoTicketProject> activos = ListActivosLicencia.Where(a => a.Id == ActivoLicenciaSelect.Id).ToList();
+                    if (activos.Count > 0)
                     {
                         // Causes are ordered by Descripcion. Only the first matching asset's
                         // category is used.
-                        var causasOredered = supervisor.FirstOrDefault().Categoria.CatalogoFallas.OrderBy(x => x.Descripcion).ToList();
+                        var causasOredered = activos.FirstOrDefault().Categoria.CatalogoFallas.OrderBy(x => x.Descripcion).ToList();
                         ListaCatalogoByActivo = new List<CatalogoDeFalla>();
                         foreach (var item in causasOredered)
                         {
@@ -599,7 +593,6 @@ namespace FieldServiceMobile.ViewModels
                 reg.ClaseAviso = ticketCodigoSAP;
 
                 Response responsesirv = await apiService.PostInt(Constants.UrlFieldService, "/api/v1/Ticket/", "Bearer", App.Token, reg);
-                var aviso = responsesirv.Result;
                 // The form is reset only on success. A failed post keeps every entry so the user
                 // can retry.
                 if (responsesirv.IsSuccess)

@@ -202,8 +202,8 @@ namespace FieldServiceMobile.ViewModels
                         _isNameUpdate = true;
                         if (UserName.Length > 7)
                         {
-                            string validar1 = UserName.Substring(UserName.Length - 7, 7);
-                            if (UserName.Substring(UserName.Length - 4, 4).ToLower().Equals(".com") || validar1.ToLower().Equals(".com.co"))//Validacion de *.com | *.com.co
+                            string terminacion = UserName.Substring(UserName.Length - 7, 7);
+                            if (UserName.Substring(UserName.Length - 4, 4).ToLower().Equals(".com") || terminacion.ToLower().Equals(".com.co"))//Validacion de *.com | *.com.co
                             {
                                 ValidarUsuario();
                             }
@@ -216,8 +216,8 @@ namespace FieldServiceMobile.ViewModels
                         {
                             if (UserName.Length > 7)
                             {
-                                string validar1 = UserName.Substring(UserName.Length - 7, 7);
-                                if (UserName.Substring(UserName.Length - 4, 4).ToLower().Equals(".com") || validar1.ToLower().Equals(".com.co"))//Validacion de *.com | *.com.co
+                                string terminacion = UserName.Substring(UserName.Length - 7, 7);
+                                if (UserName.Substring(UserName.Length - 4, 4).ToLower().Equals(".com") || terminacion.ToLower().Equals(".com.co"))//Validacion de *.com | *.com.co
                                 {
                                     ValidarUsuario();
                                 }
@@ -236,8 +236,8 @@ namespace FieldServiceMobile.ViewModels
                         _isNameUpdate = true;
                         if (UserName.Length > 7)
                         {
-                            string validar1 = UserName.Substring(UserName.Length - 7, 7);
-                            if (UserName.Substring(UserName.Length - 4, 4).ToLower().Equals(".com") || validar1.ToLower().Equals(".com.co"))//Validacion de *.com | *.com.co
+                            string terminacion = UserName.Substring(UserName.Length - 7, 7);
+                            if (UserName.Substring(UserName.Length - 4, 4).ToLower().Equals(".com") || terminacion.ToLower().Equals(".com.co"))//Validacion de *.com | *.com.co
                             {
                                 ValidarUsuario();
                             }
@@ -354,7 +354,7 @@ namespace FieldServiceMobile.ViewModels
                     await dialogService.ShowAlertAsync("Debe seleccionar una empresa", "Alerta", "Ok");
                     return;
                 }
-                var jsonTable = new EmpresaModel();
+                var empresaModel = new EmpresaModel();
                 var listaRoles = new List<GetRoleModel>();
                 string valor = GroupSelectAdd.CompanyID;
                 IsBusy = true;
@@ -401,8 +401,8 @@ namespace FieldServiceMobile.ViewModels
                                     var response = await apiService.Get<EmpresaModel>(Constants.UrlFieldService, "/api/v1/Empresa/GetByIdSSO/" + App.CompanyID, "Bearer", App.Token);
                                     if (response.IsSuccess)
                                     {
-                                        jsonTable = JsonConvert.DeserializeObject<EmpresaModel>(JsonConvert.SerializeObject(response.Result));
-                                        App.EmpresaID = jsonTable.Id;
+                                        empresaModel = JsonConvert.DeserializeObject<EmpresaModel>(JsonConvert.SerializeObject(response.Result));
+                                        App.EmpresaID = empresaModel.Id;
                                     }
                                     await TaskPrioridad();
                                     var getCompany = new CompanyModel
@@ -652,15 +652,15 @@ namespace FieldServiceMobile.ViewModels
             {
                 await Task.Run(async () =>
                 {
-                    var listTicketDescription = new EmpresaModel(); string valor;
+                    var empresaModel = new EmpresaModel(); string valor;
                     var listaRoles = new List<GetRoleModel>();
                     var codepw = EncryptionandDecryption.HashPassword(UserPassword);
                     var responseEmpresa = await apiService.Get<EmpresaModel>(Constants.UrlFieldService, "/api/v1/Empresa/GetByIdSSO/" + App.CompanyID, "Bearer", App.Token);
                     if (responseEmpresa.IsSuccess)
                     {
                         var dataEmpresa = JsonConvert.SerializeObject(responseEmpresa.Result);
-                        listTicketDescription = JsonConvert.DeserializeObject<EmpresaModel>(dataEmpresa);
-                        App.EmpresaID = listTicketDescription.Id;
+                        empresaModel = JsonConvert.DeserializeObject<EmpresaModel>(dataEmpresa);
+                        App.EmpresaID = empresaModel.Id;
                     }
                     var getCompany = new CompanyModel
                     {
@@ -676,7 +676,7 @@ namespace FieldServiceMobile.ViewModels
                         FullName = loginSSO.FullName,
                         CompanyID = Convert.ToInt64(valor),
                         EstadoSesion = true,
-                        EmpresaIDField = listTicketDescription.Id,
+                        EmpresaIDField = empresaModel.Id,
                         Password = codepw
                     };
                     dataService.InsertOrUpdate(empresa);
@@ -753,8 +753,7 @@ namespace FieldServiceMobile.ViewModels
                 List<TareaPendiente> query = dataService.Get<TareaPendiente>(true).Where(a => a.UsuarioCierreId == App.UserIdSSO &&
                  a.EstadoImpedimento == true && a.Estado == Constants.Pendiente && a.Impedimento != null).ToList();
                 List<TicketSolucionModel> queryTicketSolucion = dataService.Get<TicketSolucionModel>(true).ToList();
-                var listadoQuery = dataService.Get<TicketSolucionModel>(true);
-                int existeTarea = 0;
+                int cantidadImpedimentos = 0;
                 if (query.Count > 0)
                 {
                     foreach (var item in query)
@@ -766,14 +765,14 @@ namespace FieldServiceMobile.ViewModels
                             {
                                 if (queryTarea.EstadoImpedimento == true)
                                 {
-                                    existeTarea++;
+                                    cantidadImpedimentos++;
                                 }
                             }
                         }
                     }
 
                 }
-                int existeTareas = 0;
+                int cantidadSoluciones = 0;
                 if (queryTicketSolucion.Count > 0)
                 {
                     foreach (var item in queryTicketSolucion)
@@ -783,22 +782,22 @@ namespace FieldServiceMobile.ViewModels
                             var queryTarea = dataService.FindWithChildren<TareaPendiente>(item.Id, true);
                             if (queryTarea != null)
                             {
-                                var test = query.Where(e => e.Id.Equals(queryTarea.Id)).FirstOrDefault();
-                                if (test == null)
+                                var conImpedimento = query.Where(e => e.Id.Equals(queryTarea.Id)).FirstOrDefault();
+                                if (conImpedimento == null)
                                 {
-                                    existeTareas++;
+                                    cantidadSoluciones++;
                                 }
                             }
                         }
                     }
                 }
-                if (existeTareas == 0 && existeTarea == 0)
+                if (cantidadSoluciones == 0 && cantidadImpedimentos == 0)
                 {
                     return 0;
                 }
                 else
                 {
-                    var cantidadRegistroSuma = existeTareas + existeTarea;
+                    var cantidadRegistroSuma = cantidadSoluciones + cantidadImpedimentos;
                     App.CantidadRegistrosPendientesSincronizar = cantidadRegistroSuma;
                     return cantidadRegistroSuma;
                 }

@@ -43,10 +43,10 @@ namespace FieldServiceMobile.Services.OffLine
                     {
                         // Only pending tasks that are flagged with an impediment and actually have
                         // one attached are selected.
-                        var a = dataService.Get<TareaPendiente>(true)
+                        var tareasImpedimento = dataService.Get<TareaPendiente>(true)
                             .Where(p => p.EstadoImpedimento == true && p.Estado == Constants.Pendiente && p.Impedimento != null).ToList();
 
-                        foreach (var item in a)
+                        foreach (var item in tareasImpedimento)
                         {
                             var tareaImpedimento = new ListaImpedimentoTecnicoModel
                             {
