@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using FieldServiceMobile.ViewModels;
-using Plugin.Geolocator;
 using System;
 using System.Threading.Tasks;
 
@@ -22,11 +21,10 @@ namespace FieldServiceMobile.Droid.Services
                 // Blocks on .Result because OnReceive is synchronous and must finish before
                 // returning.
                 var estadoSesion = new ValidateDataDBViewModel().EstadoSesionUsuario().Result;
-                var locallisener = CrossGeolocator.Current;
                 var estado = ((Android.Locations.LocationManager)context.GetSystemService(Context.LocationService)).IsProviderEnabled(Android.Locations.LocationManager.GpsProvider);
                 // Only acts when a session is active and the GPS provider has just been turned
-                // off. The session value must be convertible to bool.
-                if (Convert.ToBoolean(estadoSesion) && !estado)
+                // off.
+                if (estadoSesion && !estado)
                 {
                     Task.Run(async () => {
 

@@ -75,7 +75,6 @@ namespace FieldServiceMobile.Behaviors
 
         protected override void Invoke(Entry sender)
         {
-            string text = sender.Text;
             Device.BeginInvokeOnMainThread(async () =>
             {
                 await navigationService.NavigateOnPage("Sedes");

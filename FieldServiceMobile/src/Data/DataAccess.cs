@@ -35,7 +35,7 @@ namespace FieldServiceMobile.Data
             connection.CreateTable<ImagenModel>();
 
             connection.CreateTable<RepuestoTransaccionViewModel>();
-            connection.CreateTable<InventarioViewModel>(); ;
+            connection.CreateTable<InventarioViewModel>();
             connection.CreateTable<TicketSolucionModel>();
             connection.CreateTable<CatalogoDeFalla>();
             connection.CreateTable<ListCatalogoFallasByIDModel>();
@@ -51,15 +51,11 @@ namespace FieldServiceMobile.Data
         {
             if (WithChildren)
             {
-                var lista = connection.GetAllWithChildren<T>().FirstOrDefault(m => m.GetHashCode() == pk);
-
-                return lista;
+                return connection.GetAllWithChildren<T>().FirstOrDefault(m => m.GetHashCode() == pk);
             }
             else
             {
-                var lista = connection.Table<T>().FirstOrDefault(m => m.GetHashCode() == pk);
-
-                return lista;
+                return connection.Table<T>().FirstOrDefault(m => m.GetHashCode() == pk);
             }
         }
 
@@ -67,9 +63,7 @@ namespace FieldServiceMobile.Data
         {
 
             // WithChildren is passed as the recursive flag; returns null when no row has that key.
-            var lista = connection.FindWithChildren<T>(pk,WithChildren);
-
-            return lista;
+            return connection.FindWithChildren<T>(pk,WithChildren);
 
         }
 
@@ -117,13 +111,11 @@ namespace FieldServiceMobile.Data
         {
             if (WithChildren)
             {
-                var lista = connection.GetAllWithChildren<T>().ToList();
-                return  lista ;
+                return connection.GetAllWithChildren<T>().ToList();
             }
             else
             {
-                var lista = connection.Table<T>().ToList();
-                return lista;
+                return connection.Table<T>().ToList();
             }
         }
 
@@ -141,8 +133,7 @@ namespace FieldServiceMobile.Data
             {
                 // Any failure yields null rather than an empty list, so callers must check for
                 // null.
-                var lista = connection.Query<T>(query, parametros);
-                return lista;
+                return connection.Query<T>(query, parametros);
             }
             catch (Exception)
             {

@@ -252,8 +252,6 @@ namespace FieldServiceMobile.ViewModels
                 }
 
 
-                var listaEncuesta = new List<PreguntasModel>();
-
                 // Built from the survey loaded at construction. If that load did not set
                 // ModelEncuesta, the property access throws and the generic error alert is shown.
                 // Satisfecho copies the toggle, which is off whenever this path is visible.
@@ -285,8 +283,6 @@ namespace FieldServiceMobile.ViewModels
                 // fails, its message is shown and the page stays open.
                 if (response.IsSuccess)
                 {
-                    var json = JsonConvert.SerializeObject(response.Result);
-
                     var estadoTicket = new CambiarEstadoModel()
                     {
                         Estado = Constants.Pendiente,
@@ -304,8 +300,6 @@ namespace FieldServiceMobile.ViewModels
                         await dialogService.ShowAlertAsync(responseCambioEstado.Message, "Error", "Ok");
                         return;
                     }
-
-                    var json2 = JsonConvert.SerializeObject(response.Result);
 
                     await dialogService.ShowSuccessAlert("Encuesta Guardada");
                     await navigationService.PreviousPage();

@@ -417,8 +417,6 @@ namespace FieldServiceMobile.ViewModels
         {
             try
             {
-                var listaDatosRespuesta = new List<PreguntasModel>();
-
                 // The survey goes to the Tareas endpoint keyed by ModelEncuesta.Id. The ticket
                 // state change below uses ModelTecnico.Id instead.
                 var EncuestaResponder = new EncuestaModel
@@ -465,11 +463,7 @@ namespace FieldServiceMobile.ViewModels
                         return;
                     }
 
-                    var result = JsonConvert.SerializeObject(response.Result);
                     this.dialogService.ShowSuccessAlert("Encuesta Enviada");
-
-                    var resultSt = JsonConvert.SerializeObject(response.Result);
-
 
                     this.navigationService.NavigateOnPage("TareasPendientesByCliente");
                 }

@@ -14,7 +14,7 @@ namespace FieldServiceMobile.Views
 
             // The XAML bindings (Sede, FilterSede, IsBusy, SedeSelect, commands) resolve against
             // this view model.
-            BindingContext = (new SedeViewModel());
+            BindingContext = new SedeViewModel();
         }
     }
 }

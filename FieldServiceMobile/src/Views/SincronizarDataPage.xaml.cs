@@ -12,7 +12,7 @@ namespace FieldServiceMobile.Views
 
             // Each constructed page creates its own SincronizarDataViewModel instance as its
             // binding context.
-            BindingContext = (new ViewModels.SincronizarDataViewModel());
+            BindingContext = new ViewModels.SincronizarDataViewModel();
         }
 	}
 }

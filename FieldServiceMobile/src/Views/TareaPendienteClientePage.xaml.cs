@@ -1,12 +1,18 @@
-namespace FieldServiceMobile.Views {
-    [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class TareaPendienteClientePage : global::Xamarin.Forms.ContentPage {
-        
-        public TareaPendienteClientePage() {
-            this.InitializeComponent();
+using FieldServiceMobile.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace FieldServiceMobile.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TareaPendienteClientePage : ContentPage
+    {
+        public TareaPendienteClientePage()
+        {
+            InitializeComponent();
             // The cards' survey buttons reach ResponderEncuestaCommand through this page-level
             // BindingContext.
-            this.BindingContext = new  global::FieldServiceMobile.ViewModels.TareaPendienteClienteViewModel();
+            BindingContext = new TareaPendienteClienteViewModel();
         }
     }
 }

@@ -64,7 +64,7 @@ namespace FieldServiceMobile.Views
 
             ListTask = new ListView(ListViewCachingStrategy.RecycleElement)
             {
-                BackgroundColor = new Color(0.9254902005195618, 0.9411764740943909, 0.9450980424880981, 1d),
+                BackgroundColor = Color.FromHex("#ECF0F1"),
                 HasUnevenRows = true,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 IsPullToRefreshEnabled = true,

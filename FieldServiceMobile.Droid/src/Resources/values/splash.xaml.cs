@@ -1,9 +1,10 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace FieldServiceMobile.Droid.Resources.values
 {
-    [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-public partial class splash : global::Xamarin.Forms.ContentPage
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class splash : ContentPage
 	{
 		public splash ()
 		{

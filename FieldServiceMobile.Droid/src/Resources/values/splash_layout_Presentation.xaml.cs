@@ -1,9 +1,10 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace FieldServiceMobile.Droid.Resources.values
 {
-    [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-public partial class splash_layout_Presentation : global::Xamarin.Forms.ContentView
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class splash_layout_Presentation : ContentView
 	{
 		public splash_layout_Presentation ()
 		{
