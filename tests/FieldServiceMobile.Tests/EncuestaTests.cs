@@ -58,7 +58,8 @@ namespace FieldServiceMobile.Tests
 
             AppHost.OnMain(() => vm.SelectCliente = vm.Items.First());
             Assert.True(AppHost.WaitFor(() => AppHost.CurrentPage is DetalleSolicitudClientePage page
-                && ((DetalleSolicitudClienteViewModel)page.BindingContext).Codigo == "5000", TimeSpan.FromSeconds(10)), AppHost.Output);
+                && ((DetalleSolicitudClienteViewModel)page.BindingContext).Codigo == "5000"
+                && ((DetalleSolicitudClienteViewModel)page.BindingContext).FechaSolicitud != null, TimeSpan.FromSeconds(10)), AppHost.Output);
             var detalle = (DetalleSolicitudClienteViewModel)AppHost.CurrentPage.BindingContext;
             Assert.Equal("Compresor", detalle.NombreActivo);
             Assert.Equal("Estación Norte", detalle.Sede.NombreSede);
